@@ -1,0 +1,9 @@
+namespace IXVEVO.ActiveSupportLibrary
+{
+	class ASLException
+	{
+		public ASLException()
+		{
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using System.Resources;
+
+namespace IXVEVO.ActiveSupportLibrary
+{
+    public class HCResults : HCResultsBase
+    {
+        #region Constructor
+        public HCResults()
+        {
+               
+        }
+        #endregion Constructor    
+    }
+}

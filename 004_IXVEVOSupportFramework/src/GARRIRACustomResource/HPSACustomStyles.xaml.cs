@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace IXVEVO.SupportFramework.GARRIRACustomResource {
+    public partial class HPSACustomStyles : ResourceDictionary {
+        public HPSACustomStyles() {
+        }
+    }
+}

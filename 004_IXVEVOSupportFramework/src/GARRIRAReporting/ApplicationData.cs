@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+namespace IXVEVO.SupportFramework.GARRIRAReporting
+{
+    public class ApplicationData
+    {
+        internal List<_Property> properties = new List<_Property>();
+
+        public void addProperty(_Property prop)
+        {
+            properties.Add(prop);
+        }
+    }
+}
