@@ -467,6 +467,8 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
             get
             {
                 string tmepPrograme = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                if (tmepPrograme == "") //no such folder outside Windows: the %ProgramFiles% of the process names it
+                    tmepPrograme = Environment.GetEnvironmentVariable("ProgramFiles") ?? "";
                 return SharedCommon.Is64BitSystem
                         //check if it already has (x86) at the end of path
                         ? (tmepPrograme.EndsWith(@"(x86)") ? tmepPrograme : tmepPrograme + (SharedCommon.Is64BitProcess ? " (x86)" : ""))

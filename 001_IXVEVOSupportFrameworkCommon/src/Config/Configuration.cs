@@ -370,7 +370,7 @@ namespace IXVEVO.SupportFramework.Common.Config
 			{
 				string[] parts = command.Split('"');
 				string arguments = "";
-				if (parts.Length > 1)
+				if (parts.Length > 2)
 				{
 					arguments = parts[2];
 				}

@@ -87,8 +87,10 @@ namespace IXVEVO.SupportFramework.Common.Utilities
                 {
                     try
                     {
+                        m_DebugFlagRegkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(m_DebugFlagRegKeyPath, true);
                         m_DebugFlagRegkey.SetValue("debug", m_IsDebug.ToString());
                         m_DebugFlagRegkey.Flush();
+                        m_DebugFlagRegkey.Close();
 
                         InitializeLog(false);
                     }

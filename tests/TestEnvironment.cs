@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using Microsoft.Win32;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IXVEVO.SupportFramework.Tests
+{
+    /// <summary>
+    /// The temporary folder of a test run (the parent of the HOME that mono.runsettings sets), its working folder, and the
+    /// registry keys the tests seed. Every test works in it; the HPSA 8 version is seeded before any library reads it.
+    /// </summary>
+    internal static class TestEnvironment
+    {
+        public static readonly string Root = Path.GetDirectoryName(Environment.GetEnvironmentVariable("HOME"));
+
+        static TestEnvironment()
+        {
+            Directory.CreateDirectory(Path.Combine(Root, "work"));
+            Directory.SetCurrentDirectory(Path.Combine(Root, "work"));
+            Hklm(@"MellaDor\HPActiveSupport").SetValue("Version", "8.8.34.31");
+            Hklm(@"MellaDor\HPActiveSupport\HPHC").SetValue("test_lang", "False");
+        }
+
+        /// <summary>
+        /// Opens (creating it if needed) a writable key under HKLM\Software.
+        /// </summary>
+        public static RegistryKey Hklm(string path)
+        {
+            return Registry.LocalMachine.CreateSubKey(@"Software\" + path);
+        }
+
+        /// <summary>
+        /// A new empty folder under the run's folder.
+        /// </summary>
+        public static string NewFolder(string name)
+        {
+            string folder = Path.Combine(Root, name);
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+            Directory.CreateDirectory(folder);
+            return folder;
+        }
+
+        /// <summary>
+        /// A Windows path of the code, as MONO_IOMAP maps it.
+        /// </summary>
+        public static string Unix(string path)
+        {
+            return Path.GetFullPath(path.Replace('\\', '/'));
+        }
+    }
+}
