@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using Microsoft.Win32;
 using Xunit;
 
@@ -29,6 +31,17 @@ namespace IXVEVO.SupportFramework.Tests
         public static RegistryKey Hklm(string path)
         {
             return Registry.LocalMachine.CreateSubKey(@"Software\" + path);
+        }
+
+        /// <summary>
+        /// A value as another process stored it: Mono keeps HKLM as values.xml files under MONO_REGISTRY_PATH, and a process
+        /// does not see another's changes to a key that it holds open.
+        /// </summary>
+        public static string Stored(string path, string name)
+        {
+            string file = Path.Combine(Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH"), "LocalMachine/software", path.Replace('\\', '/').ToLowerInvariant(), "values.xml");
+            XElement value = XDocument.Load(file).Root.Elements("value").FirstOrDefault(v => (string)v.Attribute("name") == name);
+            return value == null ? null : value.Value;
         }
 
         /// <summary>

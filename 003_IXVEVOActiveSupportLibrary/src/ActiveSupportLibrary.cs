@@ -548,8 +548,8 @@ namespace IXVEVO.ActiveSupportLibrary
                                                         typeof(iActiveSupportLibrary),
                                                         "ipc://HPASLService/ActiveSupportLibrary");
                     hcObject.saveIgnIssue(strGuid, strDate);
-                    ChannelServices.UnregisterChannel(clientChannel);
                 }
+                ChannelServices.UnregisterChannel(clientChannel);
             }
             catch
             {

@@ -2,6 +2,7 @@ using System.Resources;
 
 namespace IXVEVO.ActiveSupportLibrary
 {
+    [System.Serializable]
     public class HCResults : HCResultsBase
     {
         #region Constructor

@@ -2,6 +2,7 @@ namespace IXVEVO.ActiveSupportLibrary
 {
     using System;
 
+    [Serializable]
     public class HCResultsBase
     {
         private string _Guid;

@@ -59,6 +59,27 @@ namespace IXVEVO.ActiveSupportLibrary
         }
 
         /// <summary>
+        /// This function returns the folder of the health check scripts
+        /// </summary>
+        /// <returns></returns>
+        internal string getScriptsDirectory()
+        {
+            return Environment.GetEnvironmentVariable("windir") + @"\help\oem\scripts\";
+        }
+
+        /// <summary>
+        /// This function returns the IXVEVO Support Framework installation path
+        /// </summary>
+        /// <returns></returns>
+        internal string getMainAppPath()
+        {
+            string strProgramFiles = Environment.GetEnvironmentVariable("programfiles");
+            if (set64BitPath() != "")
+                strProgramFiles = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
+            return strProgramFiles + @"\MellaDor\IXVEVO Support Framework\";
+        }
+
+        /// <summary>
         /// This function gets the IXVEVO Active Support application version
         /// </summary>
         /// <returns></returns>
@@ -543,6 +564,27 @@ namespace IXVEVO.ActiveSupportLibrary
         bool isASLServiceRunning();
         void saveIgnIssue(string strGuid, string strDate);
         void removeIgnIssue(string strGuid);
+        void writeSerializedFile(string strPathFile);
+        void getHPUPackages(bool isAdmin);
+        void addHPUGetPackagesToLog(HCResults[] hcRes);
+        void saveHPUPackageResults(System.Text.StringBuilder strDisplay);
+        void addHCSolutionToLog(string strGuid, string strStart, string strDuration, string strReturn, string strMode, string strTitle);
+        void setActionProgress(string sAction, string sStep, string sPercentDownload);
+        void setAnalysisScheduledTask(string userName, string strName, string strDescription);
+        bool isTaskRunning(string strName);
+        void startTask(string strName);
+        void deleteTask(string strName);
+        bool doesTaskExist(string strName);
+        void createTuneUpTask(string userName, string strName, string strDescription);
+        void createFirstBootTask();
+        void setupTuneUpScheduledTask(string userName, string strName, string strDescription);
+        void createSPInstallTask(bool isAdmin, string strName, string strDescription, string sCount, bool isHpu, string sTimeOut);
+        void createStartUpTask(string strName, string strDescription, bool IsTuneUP);
+        DateTime getLastRunDate(string strName);
+        DateTime getNextRunDate(string strName);
+        void saveWarrantyDate(string strVal, string[] strFiles);
+        void saveWarrantyKey(string strKey, string strValue);
+        string readMount(string mountFolder);
     }
 
     /// <summary>

@@ -4,10 +4,6 @@ using System.Text;
 using System.Globalization;
 using System.IO;
 using System.Diagnostics;
-using IXVEVO.ActiveSupportLibrary.Diagnostics;
-using IXVEVO.ActiveSupportLibrary.LegacySupportTab.PlatformLib;
-using IXVEVO.ActiveSupportLibrary.ErrorFixing;
-using IXVEVO.ActiveSupportLibrary.Resources;
 namespace IXVEVO.ActiveSupportLibrary.Issues
 {
     public class GARRIRASession
