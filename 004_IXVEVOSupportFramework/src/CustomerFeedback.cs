@@ -1,6 +1,5 @@
 using IXVEVO.SupportFramework.Common.AppProperties;
 using IXVEVO.SupportFramework.Common.Config;
-using IXVEVO.SupportFramework.Common.Seeding;
 using IXVEVO.SupportFramework.Common.Security;
 using IXVEVO.SupportFramework.GARRIRAReporting;
 using System;

@@ -4,7 +4,6 @@ using System.Text;
 using System.IO;
 using System.Xml;
 
-using IXVEVO.SupportFramework.Communicator;
 
 using Microsoft.Win32;
 using System.Diagnostics;

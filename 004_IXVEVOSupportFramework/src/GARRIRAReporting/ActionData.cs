@@ -139,5 +139,35 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             }
         }
 
+        private int mode = -1;
+
+        public int Mode
+        {
+            get
+            {
+                return mode;
+            }
+
+            set
+            {
+                mode = value;
+            }
+        }
+
+        private int auto = -1;
+
+        public int Auto
+        {
+            get
+            {
+                return auto;
+            }
+
+            set
+            {
+                auto = value;
+            }
+        }
+
     }
 }

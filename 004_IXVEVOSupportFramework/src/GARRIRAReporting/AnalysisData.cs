@@ -94,5 +94,20 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                 report = value;
             }
         }
+
+        private int volumn = -1;
+
+        public int Volumn
+        {
+            get
+            {
+                return volumn;
+            }
+
+            set
+            {
+                volumn = value;
+            }
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
     /// <summary>
     /// Class to initialize parameters for CS
     /// </summary>
-    class CsSettings
+    class csSettings
     {
         static DateTimeFormatInfo normDate = new CultureInfo("en-US").DateTimeFormat;        
         static int osName = 99;//OS Name. Windows 7,Windows Vista,Windows XP etc..
@@ -130,6 +130,100 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         }
 
         /// <summary>
+        /// Returns the configured country with all chars to Upper
+        /// </summary>
+        /// <returns></returns>
+        public static string getLocation()
+        {
+            return getLocation(string.Empty);
+        }
+
+        /// <summary>
+        /// Returns the version of the support framework on the system in the form Major.Minor
+        /// </summary>
+        /// <returns></returns>
+        internal static string getGARRIRAVersion()
+        {
+            try
+            {
+                Version version = new Version(SupportAssistantCommon.FrameworkVersion);
+                return version.Major + "." + version.Minor;
+            }
+            catch
+            {
+                return "0.0";
+            }
+        }
+
+        /// <summary>
+        /// is this 64BIT OS?
+        /// </summary>
+        internal static bool is64Bit()
+        {
+            return IntPtr.Size == 8;
+        }
+
+        /// <summary>
+        /// Adds the Wow6432Node registry prefix if needed
+        /// </summary>
+        internal static string set64BitPath()
+        {
+            return SharedCommon.Set64BitPath();
+        }
+
+        /// <summary>
+        /// Returns the folder of the GARRIRA programs (GARRIRAReport.exe, Feedback.exe)
+        /// </summary>
+        internal string getAppPath()
+        {
+            try
+            {
+                RegistryKey regKey = Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Diags");
+                return (string)regKey.GetValue("GARRIRAPath");
+            }
+            catch
+            {
+                string progFilesPath = Environment.GetEnvironmentVariable("programfiles");
+                if (is64Bit())
+                    progFilesPath = Environment.GetEnvironmentVariable("ProgramFiles(x86)");
+                return progFilesPath + "\\MellaDor\\IXVEVO Support Framework\\Resources";
+            }
+        }
+
+        /// <summary>
+        /// Sets the CIP option from the CEEMENT integration option when the user has made no choice yet
+        /// </summary>
+        internal static void initializeOptin()
+        {
+            using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + (HPSA9Common.IsHPSA8 ? "MellaDor" : "IXVEVO") + "\\HPActiveSupport\\GARRIRA"))
+            {
+                if (regKey != null && !string.IsNullOrEmpty((string)regKey.GetValue("CIPOptin", "")))
+                {
+                    return;
+                }
+            }
+            ServiceInterface.Instance.SaveCIPOption(getCeementOptin());
+        }
+
+        /// <summary>
+        /// Logs the warranty state that the warranty check left in the registry to warLog.xml
+        /// </summary>
+        internal static void callWarranty()
+        {
+            string logPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\MellaDor\\IXVEVO Support Framework\\";
+            XmlDocument xmlDoc = new XmlDocument();
+            XmlElement logNode = (XmlElement)xmlDoc.AppendChild(xmlDoc.CreateElement("warLog")).AppendChild(xmlDoc.CreateElement("log"));
+            foreach (string key in new string[] { "Status", "Check", "Start", "StartSource", "FirstBoot" })
+            {
+                XmlElement attribute = (XmlElement)logNode.AppendChild(xmlDoc.CreateElement("attribute"));
+                attribute.SetAttribute("name", key);
+                attribute.SetAttribute("value", getWarrantyRegistryDataFromKey(key));
+            }
+            Directory.CreateDirectory(logPath);
+            xmlDoc.Save(logPath + "warLog.xml");
+        }
+
+        /// <summary>
         /// Will return the current date time of the machine in the 
         /// format yymmddHHmmss.
         /// </summary>
@@ -175,12 +269,18 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             string strArch = string.Empty;
             string strSPDesc = string.Empty;
             string strSPVersion = string.Empty;
-            foreach (System.Management.ManagementObject mo in wmiCall("cimv2", "Select * from Win32_OperatingSystem"))
+            try
             {
-                strSKU = mo["OperatingSystemSKU"].ToString();
-                strArch = mo["OSArchitecture"].ToString();
-                strSPDesc = mo["ServicePackMajorVersion"].ToString();
-                strSPVersion = mo["Version"].ToString();
+                foreach (System.Management.ManagementObject mo in wmiCall("cimv2", "Select * from Win32_OperatingSystem"))
+                {
+                    strSKU = mo["OperatingSystemSKU"].ToString();
+                    strArch = mo["OSArchitecture"].ToString();
+                    strSPDesc = mo["ServicePackMajorVersion"].ToString();
+                    strSPVersion = mo["Version"].ToString();
+                }
+            }
+            catch
+            {
             }
             setOSProperties(strArch, strSPDesc, strSKU, strSPVersion);
         }

@@ -67,47 +67,8 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
 
     public struct _Property
     {
-        private string propertyValue;
-        private int index;
-        private string type;
-        
-        public string Value
-        {
-            get
-            {
-                return propertyValue;
-            }
-
-            set
-            {
-                propertyValue = value;
-            }
-        }
-
-        public int Index
-        {
-            get
-            {
-                return index;
-            }
-
-            set
-            {
-                index = value;
-            }
-        }
-
-        public string Type
-        {
-            get
-            {
-                return type;
-            }
-
-            set
-            {
-                type = value;
-            }
-        } 
+        public string Value;
+        public int Index;
+        public string Type;
     }
 }

@@ -41,11 +41,11 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             set
             {
                 ServiceInterface.Instance.SaveCIPOption(value);
-                CsSettings.setCeementOptin(value);
+                csSettings.setCeementOptin(value);
                 // set date if required
-                if (!CsSettings.isOptinDateSet() && CsSettings.getSendData(value) == "1")
+                if (!csSettings.isOptinDateSet() && csSettings.getSendData(value) == "1")
                 {
-                    CsSettings.setOptinDate();
+                    csSettings.setOptinDate();
                 }
             }
         }

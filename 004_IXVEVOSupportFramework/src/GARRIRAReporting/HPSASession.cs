@@ -282,8 +282,8 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         {
             try
             {           
-                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Start add action info into session", DebugLog.IndentType.Increase);           
-                if (DebugLog.IsDebug) DebugLog.LogDebugMessage(ActionGuid + " " + Symptom, DebugLog.IndentType.Increase);           
+                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Start add action info into session", DebugLog.IndentType.Indent);           
+                if (DebugLog.IsDebug) DebugLog.LogDebugMessage(ActionGuid + " " + Symptom, DebugLog.IndentType.Indent);           
                 if (String.IsNullOrEmpty(ActionGuid))
                 {
                     ActionGuid = "n/a";
@@ -304,13 +304,13 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                 {
                     try
                     {
-                        if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Exist in cached xml", DebugLog.IndentType.Increase);                       
+                        if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Exist in cached xml", DebugLog.IndentType.Indent);                       
                         iSequence = Convert.ToInt32(oNode.ParentNode.Attributes["sequence-id"].Value);
                         existed = true;
                     }
                     catch
                     {
-                        if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Get sequence id exception.", DebugLog.IndentType.Increase);
+                        if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Get sequence id exception.", DebugLog.IndentType.Indent);
                     }
 
                 }
@@ -330,14 +330,14 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                         }
                         if (isSuccess)
                         {
-                            if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Exist in actionlog xml", DebugLog.IndentType.Increase);                            
+                            if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Exist in actionlog xml", DebugLog.IndentType.Indent);                            
                             existed = true;
                             break;
                         }
                     }
                 }
 
-                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Start add action property in to xml file.", DebugLog.IndentType.Increase);               
+                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Start add action property in to xml file.", DebugLog.IndentType.Indent);               
                 StringBuilder sb = new StringBuilder();
                 sb.Append("<element name='Action' type='Description' sequence-id='5'>");
                 sb.Append("<attribute name='GUID' value='" + ActionGuid + "' />");
@@ -354,8 +354,8 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                 sb.Append("</element>");
                 XmlDocumentFragment fragTempAction = xdocSess.CreateDocumentFragment();
                 fragTempAction.InnerXml = sb.ToString();
-                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Add squence id.", DebugLog.IndentType.Increase);                
-                if (DebugLog.IsDebug) DebugLog.LogDebugMessage(existed.ToString() + ActionStatus.ToString(), DebugLog.IndentType.Increase);                  
+                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Add squence id.", DebugLog.IndentType.Indent);                
+                if (DebugLog.IsDebug) DebugLog.LogDebugMessage(existed.ToString() + ActionStatus.ToString(), DebugLog.IndentType.Indent);                  
                 if ((existed && ActionStatus != ActionStatusEnum.NoAction) || !existed)
                 {
                     xdocSess.DocumentElement.AppendChild(fragTempAction);
@@ -364,7 +364,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             }
             catch (Exception error)
             {
-                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Exception: "+error.Message, DebugLog.IndentType.Increase); 
+                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Exception: "+error.Message, DebugLog.IndentType.Indent); 
                 AppExceptionReporting.GARRIRAException m_Exception = new AppExceptionReporting.GARRIRAException(AppExceptionReporting.GARRIRAException.SeverityLevel.Important, AppExceptionReporting.GARRIRAException.ExceptionType.Error, error);
                 m_Exception.ReportExceptionData();
             }
@@ -565,7 +565,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             {
                 if (AppExceptionReporting.GARRIRAException.ExceptionOccurred)
                 {
-                    NavigationIndexes += Convert.ToInt32(SupportAssistantCommon.HPSAPageIndex.ExceptionMessage).ToString() + ",";
+                    NavigationIndexes += Convert.ToInt32(SupportAssistantCommon.HPSAPageIndex.ExceptionOccurred).ToString() + ",";
                 }
                 if (!string.IsNullOrEmpty(NavigationIndexes))
                 {
@@ -591,8 +591,8 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             {
                 AppExceptionReporting.GARRIRAException m_Exception = new AppExceptionReporting.GARRIRAException(AppExceptionReporting.GARRIRAException.SeverityLevel.Important, AppExceptionReporting.GARRIRAException.ExceptionType.Error, error);
                 m_Exception.ReportExceptionData();
-                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("The exception message is: " + error.Message, DebugLog.IndentType.Increase);
-                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("The exception message is: " + error.StackTrace, DebugLog.IndentType.Increase);
+                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("The exception message is: " + error.Message, DebugLog.IndentType.Indent);
+                if (DebugLog.IsDebug) DebugLog.LogDebugMessage("The exception message is: " + error.StackTrace, DebugLog.IndentType.Indent);
                 return null;
             }
         }
@@ -676,7 +676,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             }
             finally
             {
-                if (CsSettings.getCIPData() == "1")
+                if (csSettings.getCIPData() == "1")
                 {
                     addApplicationData(HPSALaunchPoint);
                 }

@@ -8,6 +8,9 @@ using System.Security.AccessControl;
 using Microsoft.Win32;
 using System.Runtime.InteropServices;
 using System.Windows;
+using System.Net;
+using IXVEVO.SupportFramework.Common;
+using IXVEVO.SupportFramework.Common.AppProperties;
 
 namespace IXVEVO.SupportFramework.GARRIRAReporting
 {
@@ -74,6 +77,11 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             get { return version; }
             set { version = value; }
         }
+
+        /// <summary>
+        /// The page index the user is on, sent with the search web-log report.
+        /// </summary>
+        public String CurrentPageIndex { get; set; }
 
         public String BCNameOverride
         {
@@ -170,7 +178,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             bool submitValue = (CIPBit == "0" && isCeementInstalled());
             if (request == 0 || (request == 1 && submitValue == true))
             {
-                GARRIRACustomResource.DialogWindows.CustomerExperience dialog = new GARRIRACustomResource.DialogWindows.CustomerExperience();
+                GARRIRACustomResource.DialogWindows.template2_CustomerExperience dialog = new GARRIRACustomResource.DialogWindows.template2_CustomerExperience();
                 dialog.ShowDialog();
             }
         }
@@ -199,7 +207,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                     dialog.ShowDialog();
                     return;
                 }
-                GARRIRACustomResource.DialogWindows.CustomerExperience dialog1 = new GARRIRACustomResource.DialogWindows.CustomerExperience();
+                GARRIRACustomResource.DialogWindows.template2_CustomerExperience dialog1 = new GARRIRACustomResource.DialogWindows.template2_CustomerExperience();
                 dialog1.ShowDialog();
             }
         }
@@ -220,7 +228,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             bool submitValue = (CIPBit == "0" && isCeementInstalled());
             if (request == 0 || (request == 1 && submitValue == true))
             {
-                GARRIRACustomResource.DialogWindows.CustomerExperience dialog = new GARRIRACustomResource.DialogWindows.CustomerExperience();
+                GARRIRACustomResource.DialogWindows.template2_CustomerExperience dialog = new GARRIRACustomResource.DialogWindows.template2_CustomerExperience();
                 dialog.Owner = parent;
                 dialog.ShowDialog();
             }
@@ -253,7 +261,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                     dialog.ShowDialog();
                     return;
                 }
-                GARRIRACustomResource.DialogWindows.CustomerExperience dialog1 = new GARRIRACustomResource.DialogWindows.CustomerExperience();
+                GARRIRACustomResource.DialogWindows.template2_CustomerExperience dialog1 = new GARRIRACustomResource.DialogWindows.template2_CustomerExperience();
                 dialog1.Owner = parent;
                 dialog1.ShowDialog();
             }
@@ -375,6 +383,70 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             catch (Exception)
             {
                 
+            }
+        }
+
+        /// <summary>
+        /// Sends the web-log report of the HPSA session.
+        /// </summary>
+        /// <param name="launchedByUser">True when the user launched HPSA</param>
+        /// <returns>True when the report was sent</returns>
+        public static bool SendIISReport(bool launchedByUser)
+        {
+            String sessionId = "";
+            using (RegistryKey progress = Registry.LocalMachine.OpenSubKey("Software\\" + csSettings.set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Progress"))
+            {
+                if (progress != null)
+                {
+                    sessionId = (String)progress.GetValue("sessionId", "");
+                }
+            }
+            return sendIISReport("HPSASession.html?sessionId=" + sessionId + "&lg=" + SupportAssistantCommon.UILanguage
+                + "&hpsa=" + csSettings.getHPSAVersion() + "&cc=" + csSettings.getLocation() + "&lu=" + (launchedByUser ? "1" : "0"));
+        }
+
+        /// <summary>
+        /// Sends the web-log report of a search, with the page the user searched from.
+        /// </summary>
+        /// <param name="query">The search text</param>
+        /// <returns>True when the report was sent</returns>
+        public bool SendSearchIISReport(String query)
+        {
+            return sendIISReport("SearchFeedback.html?q=" + Uri.EscapeDataString(query ?? "") + "&pi=" + CurrentPageIndex
+                + "&lg=" + SupportAssistantCommon.UILanguage + "&hpsa=" + csSettings.getHPSAVersion());
+        }
+
+        /// <summary>
+        /// Requests the page of the web-log server (GARRIRA\Reporting "IISServer"), whose log records the query string.
+        /// The server answers 404 Not Found, which counts as sent.
+        /// </summary>
+        private static bool sendIISReport(String page)
+        {
+            String server = "https://reports.example/helpandsupport/";
+            using (RegistryKey reportingKey = Registry.LocalMachine.OpenSubKey("Software\\" + csSettings.set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Reporting"))
+            {
+                if (reportingKey != null)
+                {
+                    server = (String)reportingKey.GetValue("IISServer", server);
+                }
+            }
+            try
+            {
+                SslProtocolUtil.SetSecurityProtocol();
+                HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(server + page);
+                webRequest.Proxy = WebRequest.DefaultWebProxy;
+                webRequest.Timeout = 10000;
+                webRequest.GetResponse().Close();
+                return true;
+            }
+            catch (WebException ex)
+            {
+                HttpWebResponse response = ex.Response as HttpWebResponse;
+                return response != null && response.StatusCode == HttpStatusCode.NotFound;
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
 
@@ -542,6 +614,13 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             analyzeNode.SetAttribute("name", "Analyze");
             analyzeNode.SetAttribute("value", analysisData.Analyze.ToString());
             elementNode.AppendChild(analyzeNode);
+            if (analysisData.Volumn != -1)
+            {
+                XmlElement volumnNode = xDoc.CreateElement("attribute");
+                volumnNode.SetAttribute("name", "Volumn");
+                volumnNode.SetAttribute("value", analysisData.Volumn.ToString());
+                elementNode.AppendChild(volumnNode);
+            }
 
             // generate time and save
             String dateSave = csSettings.getDateTimeStamp();
@@ -664,6 +743,20 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                 result2.SetAttribute("name", "Result2");
                 result2.SetAttribute("value", actionData.Result2.ToString());
                 elementNode.AppendChild(result2);
+            }
+            if (actionData.Mode != -1)
+            {
+                XmlElement mode = xDoc.CreateElement("attribute");
+                mode.SetAttribute("name", "Mode");
+                mode.SetAttribute("value", actionData.Mode.ToString());
+                elementNode.AppendChild(mode);
+            }
+            if (actionData.Auto != -1)
+            {
+                XmlElement auto = xDoc.CreateElement("attribute");
+                auto.SetAttribute("name", "Auto");
+                auto.SetAttribute("value", actionData.Auto.ToString());
+                elementNode.AppendChild(auto);
             }
             // generate time and save
             String dateSave = csSettings.getDateTimeStamp();
@@ -1258,7 +1351,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             csSettings.getSysInformation();
             XmlElement sn = xDoc.CreateElement("attribute");
             sn.SetAttribute("name", "SerialNumber");
-            sn.SetAttribute("value", csSettings.SerialNumber.Substring(3, 5));
+            sn.SetAttribute("value", csSettings.SerialNumber.Length > 7 ? csSettings.SerialNumber.Substring(3, 5) : csSettings.SerialNumber);
             prodNode.AppendChild(sn);
             XmlElement pn = xDoc.CreateElement("attribute");
             pn.SetAttribute("name", "ProductNumber");
@@ -1512,7 +1605,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             catch { }
         }
 
-        private void clearTempLogs()
+        internal void clearTempLogs()
         {
             // Best-Effort, no errors performed because it is unlikely aException here
             // would cause a breaking condition.
@@ -2034,7 +2127,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             }
         }
 
-        private void AddFileSecurity(string FileName, FileSystemRights Rights, AccessControlType ControlType)
+        internal static void AddFileSecurity(string FileName, FileSystemRights Rights, AccessControlType ControlType)
         {
             try
             {

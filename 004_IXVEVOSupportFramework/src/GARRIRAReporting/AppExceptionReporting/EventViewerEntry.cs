@@ -60,6 +60,12 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
 
         internal EventViewerEntry(SecurityEvent.EventType type, string message)
         {
+            Assembly CurrentAssembly = Assembly.GetEntryAssembly();
+            LogName = "MellaDor";
+            Source = CurrentAssembly != null ? CurrentAssembly.ManifestModule.Name : "NOTFOUND";
+            Message = message;
+            GARRIRAEvent = new EventLog(LogName, ".", Source);
+            GARRIRAEvent.WriteEntry(Message, type == SecurityEvent.EventType.SecuritySuccess ? EventLogEntryType.SuccessAudit : EventLogEntryType.FailureAudit);
         }
 
         private void SetEventID()

@@ -288,7 +288,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
                 }
                 else
                 {
-                    int sendError = reporting.getSendError();
+                    string sendError = reporting.getSendError();
                     return 1;
                 }
 
