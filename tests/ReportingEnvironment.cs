@@ -40,7 +40,7 @@ namespace IXVEVO.SupportFramework.Tests
         public static string[] Uploaded(int expected = 1)
         {
             string log = Path.Combine(Programs, "GARRIRAReport.log");
-            for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < expected); i++)
+            for (int i = 0; expected > 0 && i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < expected); i++)
             {
                 Thread.Sleep(100);
             }

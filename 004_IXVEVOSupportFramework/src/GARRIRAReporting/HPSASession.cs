@@ -18,7 +18,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         private Reporting GARRIRAReporting = new Reporting();
         private System.Xml.XmlDocument xdocSess;
         private int iSequence;
-        string sPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MellaDor\\IXVEVO Support Framework\\Logs\\Temp\\HPSA\\");
+        string sPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Velvito-Calmelix\\IXVEVO Support Framework\\Logs\\Temp\\HPSA\\");
         string sPathPending = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "\\MellaDor\\IXVEVO Support Framework\\");
         public static int HPSALaunchPoint;
         public DateTime HPSAStartTime;
@@ -230,7 +230,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                 }
                 else
                 {
-                    HPSAStartTime = File.GetCreationTime(Path.Combine(sPath, "Template.xml"));
+                    HPSAStartTime = File.GetCreationTime(Path.Combine(sPath, "template.xml"));
                 }
             }
             catch
@@ -253,7 +253,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             }
             else
             {
-                HPSAStartTime = File.GetCreationTime(Path.Combine(sPath, "Template.xml"));
+                HPSAStartTime = File.GetCreationTime(Path.Combine(sPath, "template.xml"));
             }
         }
 
@@ -271,7 +271,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
 
         private bool isReportingSessionOpen()
         {
-            return File.Exists(Path.Combine(sPath, "Template.xml"));
+            return File.Exists(Path.Combine(sPath, "template.xml"));
         }
 
 
@@ -511,7 +511,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
 
                     if (isReportingSessionOpen())
                     {
-                        HPSAStartTime = File.GetCreationTime(Path.Combine(sPath, "Template.xml"));
+                        HPSAStartTime = File.GetCreationTime(Path.Combine(sPath, "template.xml"));
                     }
                     else
                     {

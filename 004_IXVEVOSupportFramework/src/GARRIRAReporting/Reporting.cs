@@ -120,10 +120,10 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         /// <summary>
         /// This method gets the data from all actions added to the actionLog and returns it in a 
         /// multidimentional string array.  The first level of the multidimentional array is an array of
-        /// action objects and the second level has 2 items, the first being "GUID" and the second being
-        /// "Status".
+        /// action objects and the second level has 3 items, the first being "GUID", the second being
+        /// "Status" and the third being "Softpaq".
         /// </summary>
-        /// <returns>Returns a multidimensional string array in the form string[# of actions][2]</returns>
+        /// <returns>Returns a multidimensional string array in the form string[# of actions][3]</returns>
         /// <example>
         /// <code>
         /// string[][] actionData = getHPSAActionData();
@@ -152,11 +152,12 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                 int i = 0;
                 foreach (XmlNode action in root.ChildNodes)
                 {
-                    actionList[i] = new String[2];
+                    actionList[i] = new String[3];
                     String GUID = action.SelectSingleNode("GUID").InnerText;
                     String status = action.SelectSingleNode("Status").InnerText;
                     actionList[i][0] = GUID;
                     actionList[i][1] = status;
+                    actionList[i][2] = action.SelectSingleNode("Softpaq").InnerText;
                     i++;
                 }
                 return actionList;
