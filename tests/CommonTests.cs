@@ -100,7 +100,10 @@ namespace IXVEVO.SupportFramework.Tests
                 Directory.Delete(appPath, true);
             }
 
-            Configuration.Instance.Load(true);
+            // as on a fresh start, where the singleton has loaded nothing yet
+            typeof(Configuration).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            typeof(Configuration).GetField("_maintainConfig", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Assert.Null(Configuration.Instance.GeneralConfig);
             Assert.Equal("30", Configuration.Instance.MaintainConfig.AnalysisSection.ACTimeout);
 
             WriteConfig(appPath, "GARRIRA_Config2.dll", "<GARRIRA_CONFIG><GENERAL><ConfigVersion>2</ConfigVersion></GENERAL></GARRIRA_CONFIG>");
@@ -205,7 +208,7 @@ namespace IXVEVO.SupportFramework.Tests
         /// <summary>
         /// Writes a configuration dll that embeds the XML as GARRIRA_Config.GARRIRA_CONFIG.xml.
         /// </summary>
-        private static void WriteConfig(string appPath, string fileName, string xml)
+        internal static void WriteConfig(string appPath, string fileName, string xml)
         {
             string folder = Path.Combine(appPath, "Resources/GARRIRAConfig");
             Directory.CreateDirectory(folder);

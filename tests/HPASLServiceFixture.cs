@@ -15,7 +15,7 @@ namespace IXVEVO.SupportFramework.Tests
         public readonly string HPHC = TestEnvironment.NewFolder("hphc") + "/";
         public readonly string Logs = TestEnvironment.NewFolder("logs") + "/";
         public readonly string HPSI = TestEnvironment.NewFolder("hpsi") + "/";
-        public readonly string ServiceLog = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HPASLService.log");
+        public readonly string ServiceLog = Path.Combine(TestEnvironment.Programs, "HPASLService.log");
         private readonly Process service;
 
         public HPASLServiceFixture()
@@ -30,7 +30,7 @@ namespace IXVEVO.SupportFramework.Tests
             Seed(@"MellaDor\CPSS\HPAsset", "timestamp", "");
             File.Delete(ServiceLog);
 
-            service = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HPASLService.exe") + "\"")
+            service = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(TestEnvironment.Programs, "HPASLService.exe") + "\"")
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true

@@ -11,7 +11,7 @@ namespace IXVEVO.SupportFramework.Tests
     /// </summary>
     internal static class ReportingEnvironment
     {
-        public static readonly string Programs = AppDomain.CurrentDomain.BaseDirectory;
+        public static readonly string Programs = TestEnvironment.Programs;
         public static readonly string CeeIni = Path.Combine(TestEnvironment.Root, "ceement", "application.ini");
 
         /// <summary>

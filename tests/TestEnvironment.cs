@@ -17,6 +17,11 @@ namespace IXVEVO.SupportFramework.Tests
     {
         public static readonly string Root = Path.GetDirectoryName(Environment.GetEnvironmentVariable("HOME"));
 
+        /// <summary>
+        /// The folder of the tests, where the build puts the stand-in programs too.
+        /// </summary>
+        public static readonly string Programs = Path.GetDirectoryName(typeof(TestEnvironment).Assembly.Location);
+
         static TestEnvironment()
         {
             Directory.CreateDirectory(Path.Combine(Root, "work"));
