@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using IXVEVO.SupportFramework.Localization;
+using IXVEVO.SupportFramework.Common.Config;
 using System.Collections.Generic;
 
 namespace IXVEVO.SupportFramework.UI.Controls
@@ -26,8 +26,8 @@ namespace IXVEVO.SupportFramework.UI.Controls
             set => this.SetValue(UpdateTitleProperty, value);
         }
 
-        public string DownloadingTitle => Translations.Instance.GetTranslationFromKey("UPD_Downloading");
-        public string InstallingTitle => Translations.Instance.GetTranslationFromKey("UPD_Installing");
+        public string DownloadingTitle => Configuration.Instance.GetLocalization("UPD_Downloading");
+        public string InstallingTitle => Configuration.Instance.GetLocalization("UPD_Installing");
 
         public int HideStep
         {
@@ -357,9 +357,9 @@ namespace IXVEVO.SupportFramework.UI.Controls
         #region TranslatedUpdateComponents
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            txtRestorePoint.Text = Translations.Instance.GetTranslationFromKey("UPD_CreateRestorePoint");
-            txtCheckDisk.Text = Translations.Instance.GetTranslationFromKey("UPD_Checking_Disk_Space");
-            txtConnecting.Text = Translations.Instance.GetTranslationFromKey("UPD_Connect_to_HP_servers");
+            txtRestorePoint.Text = Configuration.Instance.GetLocalization("UPD_CreateRestorePoint");
+            txtCheckDisk.Text = Configuration.Instance.GetLocalization("UPD_Checking_Disk_Space");
+            txtConnecting.Text = Configuration.Instance.GetLocalization("UPD_Connect_to_HP_servers");
 
             if (HideStep == 3)
             {

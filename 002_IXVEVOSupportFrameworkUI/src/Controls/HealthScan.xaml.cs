@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
-using IXVEVO.SupportFramework.Localization;
+using IXVEVO.SupportFramework.Common.Config;
 
 namespace IXVEVO.SupportFramework.UI.Controls
 {
@@ -76,11 +76,11 @@ namespace IXVEVO.SupportFramework.UI.Controls
 
         private void HealthScan_Loaded(object sender, RoutedEventArgs e)
         {
-            this.txtActionList.Text = Translations.Instance.GetTranslationFromKey("UPD_Prepareing_Action_list");
-            this.txtConnect.Text = Translations.Instance.GetTranslationFromKey("UPD_Connect_to_HP_servers");
-            this.txtDownload.Text = Translations.Instance.GetTranslationFromKey("UPD_Downloading_Messages_Updates");
-            this.txtGathering.Text = Translations.Instance.GetTranslationFromKey("UPD_Gathering_infromation");
-            this.txtSystemAnalysis.Text = Translations.Instance.GetTranslationFromKey("UPD_Analysis_your_system");
+            this.txtActionList.Text = Configuration.Instance.GetLocalization("UPD_Prepareing_Action_list");
+            this.txtConnect.Text = Configuration.Instance.GetLocalization("UPD_Connect_to_HP_servers");
+            this.txtDownload.Text = Configuration.Instance.GetLocalization("UPD_Downloading_Messages_Updates");
+            this.txtGathering.Text = Configuration.Instance.GetLocalization("UPD_Gathering_infromation");
+            this.txtSystemAnalysis.Text = Configuration.Instance.GetLocalization("UPD_Analysis_your_system");
 
 
             this.FailStep = 0;

@@ -7,12 +7,8 @@ using System.Net.NetworkInformation;
 using System.Reflection;
 using System.Linq.Expressions;
 using IXVEVO.SupportFramework.Common.Utilities;
-using IXVEVO.SupportFramework.Common.Handlers;
 using IXVEVO.SupportFramework.Common.AppProperties;
 using IXVEVO.SupportFramework.Common;
-using IXVEVO.SupportFramework.Common.CustomException;
-using IXVEVO.SupportFramework.Common.Logger;
-using IXVEVO.SupportFramework.Common.Telemetry;
 using IXVEVO.SupportFramework;
 
 namespace IXVEVO.SupportFramework.UI.ViewModel
