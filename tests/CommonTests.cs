@@ -4,6 +4,7 @@ using System.IO;
 using System.Net;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.Remoting.Lifetime;
 using System.Text;
 using System.Threading;
 using IXVEVO.SupportFramework.Common;
@@ -203,6 +204,15 @@ namespace IXVEVO.SupportFramework.Tests
             SslProtocolUtil.SetSecurityProtocol();
 
             Assert.True((ServicePointManager.SecurityProtocol & SecurityProtocolType.Tls12) != 0);
+        }
+
+        [Fact]
+        public void RemotedObjectsAreLeasedForAYear()
+        {
+            ILease lease = (ILease)new MarshalByRefObjectBase().InitializeLifetimeService();
+
+            Assert.Equal(TimeSpan.FromDays(365), lease.InitialLeaseTime);
+            Assert.Equal(TimeSpan.FromDays(365), lease.RenewOnCallTime);
         }
 
         /// <summary>
