@@ -53,6 +53,7 @@ namespace IXVEVO.SupportFramework.Tests
             string app = "HPTCE 2 GARRIRA SysConfig " + Assembly.GetEntryAssembly().GetName().Name + "_";
 
             new CustomerFeedback().LaunchCustomerFeedback(1);
+            WaitForLines(Path.ChangeExtension(hpcf, ".log"), 1);
             new CustomerFeedback().LaunchCustomerFeedback("help");
 
             string[] lines = WaitForLines(Path.ChangeExtension(hpcf, ".log"), 2);

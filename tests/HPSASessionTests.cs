@@ -89,6 +89,19 @@ namespace IXVEVO.SupportFramework.Tests
         }
 
         [Fact]
+        public void ActionAlreadyInTheActionLogIsNotAddedAgainWhenOnlyDetected()
+        {
+            new Reporting().sendReport(new ActionData { GUID = "{L1}", Name = "Audio driver", Type = 0, Source = 0, Softpaq = "sp77", Status = 1 });
+            HPSASession session = new HPSASession(HPSASession.LaunchPoint.StartMenu);
+
+            facade.SaveSessionInfo(new ActionItemBase { Guid = "{L2}", Symptom = "Audio driver", SPName = "sp77" }, true, session);
+            Assert.False(session.ContainsActionElement);
+
+            facade.SaveSessionInfo(new ActionItemBase { Guid = "{L2}", Symptom = "Audio driver", SPName = "sp77" }, false, session);
+            Assert.True(session.ContainsActionElement);
+        }
+
+        [Fact]
         public void SessionThatSendsNoReportIsClearedAndLoggedOnTheWeb()
         {
             HPSASession session = new HPSASession(HPSASession.LaunchPoint.StartMenu);
