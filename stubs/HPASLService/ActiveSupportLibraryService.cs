@@ -69,7 +69,7 @@ namespace HPASLService
         public void runSysInformationLimited() { record("runSysInformationLimited"); }
         public void stopHCScan() { record("stopHCScan"); }
         public void runHDDTest(string DriveID, string testType) { record("runHDDTest", DriveID, testType); }
-        public int getFileFragmentation(string DriveLetter) { record("getFileFragmentation", DriveLetter); return 0; }
+        public int getFileFragmentation(string DriveLetter) { record("getFileFragmentation", DriveLetter); throw new NotSupportedException("The stand-in analyses no disk."); }
 
         public void setHCFrequency(string strFreq) { record("setHCFrequency", strFreq); setHPHC("Frequency", strFreq); }
         public void setHCTime(string strTime) { record("setHCTime", strTime); setHPHC("RunTime", strTime); }
