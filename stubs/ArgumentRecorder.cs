@@ -1,6 +1,6 @@
-// Stand-in for the outside programs Feedback.exe (the feedback form) and HPCF.exe (IXVEVO Customer Feedback), which are
-// not part of this project: it shows nothing and records the arguments it was started with as a line of <program>.log
-// beside it.
+// Stand-in for the outside programs Feedback.exe (the feedback form), HPCF.exe (IXVEVO Customer Feedback) and HPHC.exe
+// (the health-check program), which are not part of this project: it shows nothing and records the arguments it was
+// started with as a line of <program>.log beside it.
 using System;
 using System.IO;
 using System.Reflection;

@@ -9,6 +9,11 @@ namespace IXVEVO.SupportFramework.Tests
 {
     public class ActionItemRuntimeTests
     {
+        public ActionItemRuntimeTests()
+        {
+            TestEnvironment.Seed();
+        }
+
         [Fact]
         public void ProgressValuesAreWrittenUnderGARRIRAProgress()
         {

@@ -40,6 +40,7 @@ namespace IXVEVO.SupportFramework.Tests
             this.service = service;
             File.WriteAllText(service.Logs + "HealthCheckAC.xml", IssuesXml);
             File.Delete(service.Logs + "HC_Persistance.xml");
+            File.Delete(service.HPSI + "SystemInfoAA.xml");
             foreach (string guid in new[] { "{G1}", "{G2}" })
             {
                 File.WriteAllText(service.HPHC + "guid/" + guid + ".xml", "<LOCALIZATION><SOLUTION>https://fix.example/" + guid + "</SOLUTION>" +
@@ -63,11 +64,21 @@ namespace IXVEVO.SupportFramework.Tests
             Assert.Contains("runSysInformationLimited()", service.Calls);
             Assert.Contains("runHCScan(de-DE)", service.Calls);
             Assert.Contains("stopHCScan()", service.Calls);
+
+            // with auto download off, HPHC.exe of the HPHC folder runs the prescan first
+            HPASLServiceFixture.Seed(@"MellaDor\HPActiveSupport\HPHC", "Download", "No");
+            File.Copy(Path.Combine(TestEnvironment.Programs, "HPHC.exe"), service.HPHC + "HPHC.exe", true);
+            library.runHealthCheckScan("fr-FR");
+
+            Assert.Equal("/PreScan", File.ReadAllText(service.HPHC + "HPHC.log").Trim());
+            Assert.Contains("runHCScan(fr-FR)", service.Calls);
         }
 
         [Fact]
         public void ResultsStatusScanDateAndRunningStateComeFromTheScanFiles()
         {
+            File.WriteAllText(service.Logs + "HealthCheckAC.xml", IssuesXml.Replace("</CATEGORY>", "</CATEGORY><TYPE id='7' name='BIOS update' " +
+                "SSMPackFtpLocation='' spname='sp1.exe' type='BIOS' version='F.22' FloppyPackFtpLocation='' spssm='' WinPackFtpLocation='' />"));
             HPASLServiceFixture.Seed(@"MellaDor\HPActiveSupport\HPHC", "LastRun", "12+1+2026+10+5+0");
             HPASLServiceFixture.Seed(@"MellaDor\CPSS\ActiveCheck", "expirationtime", "30");
             HPASLServiceFixture.Seed(@"MellaDor\CPSS\ActiveCheck", "timestamp", DateTime.Now.ToString("yyyyMMddHHmm"));
@@ -77,6 +88,8 @@ namespace IXVEVO.SupportFramework.Tests
             Assert.Equal(new[] { "{G1}", "{G2}" }, results.Select(r => r.Guid));
             Assert.Equal("Critical", results[0].Severity);
             Assert.Equal("Symptom {G2}", results[1].Symptom);
+            Assert.Equal("BIOS\nF.22", results[0].AdditionalInfo);
+            Assert.Equal("", results[1].AdditionalInfo);
             Assert.Equal("Security", results[0].HealthCheckCategory);
             Assert.Equal("Poor", library.getHCStatus());
             Assert.Equal("12+1+2026+10+5+0", library.getHCScanDate());

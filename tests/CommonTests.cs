@@ -18,6 +18,11 @@ namespace IXVEVO.SupportFramework.Tests
 {
     public class CommonTests
     {
+        public CommonTests()
+        {
+            TestEnvironment.Seed();
+        }
+
         [Fact]
         public void SettingsAndPathsComeFromTheRegistry()
         {
@@ -128,6 +133,25 @@ namespace IXVEVO.SupportFramework.Tests
             Assert.Equal("365", Configuration.Instance.WarrantyConfig.Duration);
             Assert.Equal("Check the audio", Configuration.Instance.GetLocalization("TITLE_AUDIO"));
             Assert.Equal("Audio", Assert.Single(Configuration.Instance.TroubleshootConfig.Resources).Name);
+
+            // the language chosen in the registry names the file, whatever the thread's culture
+            Directory.CreateDirectory(Path.Combine(appPath, "Resources/Translations/de-DE"));
+            File.WriteAllText(Path.Combine(appPath, "Resources/Translations/de-DE/localize_de-DE.xml"),
+                "<LOCALIZATION><TITLE_AUDIO>Audio testen</TITLE_AUDIO></LOCALIZATION>");
+            Microsoft.Win32.RegistryKey hphc = TestEnvironment.Hklm(@"MellaDor\HPActiveSupport\HPHC");
+            CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                hphc.SetValue("Lang", "de-DE");
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+                Configuration.Instance.Load(true);
+                Assert.Equal("Audio testen", Configuration.Instance.GetLocalization("TITLE_AUDIO"));
+            }
+            finally
+            {
+                hphc.SetValue("Lang", "");
+                Thread.CurrentThread.CurrentUICulture = culture;
+            }
         }
 
         [Fact]

@@ -13,12 +13,13 @@ namespace IXVEVO.SupportFramework.Tests
 {
     public class CustomerFeedbackTests
     {
-        private readonly string appPath = TestEnvironment.Unix(SupportAssistantCommon.MainAppPath);
+        private readonly string appPath;
         private readonly string hpcf;
 
         public CustomerFeedbackTests()
         {
             ReportingEnvironment.Seed("1");
+            appPath = TestEnvironment.Unix(SupportAssistantCommon.MainAppPath);
             TestEnvironment.Hklm(@"MellaDor\HPActiveSupport\HPHC").SetValue("Test", "false");
             hpcf = Path.Combine(appPath, "Resources/HPCF.exe");
             File.Delete(Path.ChangeExtension(hpcf, ".log"));

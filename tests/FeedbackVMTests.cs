@@ -8,6 +8,11 @@ namespace IXVEVO.SupportFramework.Tests
 {
     public class FeedbackVMTests
     {
+        public FeedbackVMTests()
+        {
+            TestEnvironment.Seed();
+        }
+
         [Fact]
         public void AnswerEnablesSubmitAndTheQueryCarriesAnswerContextAndComments()
         {

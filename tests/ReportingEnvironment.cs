@@ -19,6 +19,7 @@ namespace IXVEVO.SupportFramework.Tests
         /// </summary>
         public static void Seed(string cip)
         {
+            TestEnvironment.Seed();
             Directory.CreateDirectory(Path.GetDirectoryName(CeeIni));
             File.WriteAllText(Path.Combine(TestEnvironment.Root, "ceement", "HPCee.exe"), "MZ");
             File.WriteAllText(CeeIni, "[Tracking]\r\nTrack=" + cip + "\r\n");

@@ -55,6 +55,18 @@ namespace IXVEVO.SupportFramework.Tests
             reporting.setCIP(2);
             Assert.Equal(0, reporting.getCIP());
             Assert.Contains("Track=0", File.ReadAllText(ReportingEnvironment.CeeIni));
+
+            // the choice is read back where it is saved, with HPSA 8 and with HPSA 9
+            foreach (string version in new[] { "8.8.34.31", "9.1.0.0" })
+            {
+                TestEnvironment.Hklm(@"MellaDor\HPActiveSupport").SetValue("Version", version);
+                foreach (string cip in new[] { "0", "1" })
+                {
+                    IXVEVO.SupportFramework.GARRIRAReporting.GARRIRAReporting.CIPOptin = cip;
+                    Assert.Equal(cip, IXVEVO.SupportFramework.GARRIRAReporting.GARRIRAReporting.CIPOptin);
+                    Assert.Equal(int.Parse(cip), reporting.getCIP());
+                }
+            }
         }
 
         [Fact]
@@ -146,6 +158,7 @@ namespace IXVEVO.SupportFramework.Tests
         [Fact]
         public void SecurityEventIsWritten()
         {
+            Directory.CreateDirectory(Path.GetDirectoryName(LoggerConfig));
             File.WriteAllText(LoggerConfig, "<GARRIRALoggerConfig><IsUIWindowEnabled>false</IsUIWindowEnabled><AllowAppRecovery>false</AllowAppRecovery>" +
                 "<UIWindowSeverityLevel>0</UIWindowSeverityLevel><IsSecurityLoggingEnabled>true</IsSecurityLoggingEnabled>" +
                 "<IsCIPLoggingEnabled>false</IsCIPLoggingEnabled><StandardLoggingVerbosity>0</StandardLoggingVerbosity><CIPLoggingVerbosity>0</CIPLoggingVerbosity></GARRIRALoggerConfig>");

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Xml.Linq;
 using Microsoft.Win32;
 using Xunit;
@@ -11,7 +12,7 @@ namespace IXVEVO.SupportFramework.Tests
 {
     /// <summary>
     /// The temporary folder of a test run (the parent of the HOME that mono.runsettings sets), its working folder, and the
-    /// registry keys the tests seed. Every test works in it; the HPSA 8 version is seeded before any library reads it.
+    /// registry keys the tests seed. Every test works in it; each run starts from a clean folder.
     /// </summary>
     internal static class TestEnvironment
     {
@@ -24,8 +25,29 @@ namespace IXVEVO.SupportFramework.Tests
 
         static TestEnvironment()
         {
+            if (Directory.Exists(Root))
+            {
+                Directory.Delete(Root, true);
+            }
             Directory.CreateDirectory(Path.Combine(Root, "work"));
             Directory.SetCurrentDirectory(Path.Combine(Root, "work"));
+        }
+
+        /// <summary>
+        /// Runs when the test assembly is loaded, before any test or library code: the run's folder is cleared before
+        /// anything reads the registry kept in it, so no run reads what an earlier one left.
+        /// </summary>
+        [ModuleInitializer]
+        internal static void Start()
+        {
+        }
+
+        /// <summary>
+        /// Seeds what the libraries read on every machine: HPSA 8 installed and the test mode off. Each test class that reads
+        /// them calls it before its test runs.
+        /// </summary>
+        public static void Seed()
+        {
             Hklm(@"MellaDor\HPActiveSupport").SetValue("Version", "8.8.34.31");
             Hklm(@"MellaDor\HPActiveSupport\HPHC").SetValue("test_lang", "False");
         }
@@ -70,5 +92,16 @@ namespace IXVEVO.SupportFramework.Tests
         {
             return Path.GetFullPath(path.Replace('\\', '/'));
         }
+    }
+}
+
+namespace System.Runtime.CompilerServices
+{
+    /// <summary>
+    /// Marks a module initializer for the C# compiler; .NET Framework 4.8 does not hold the attribute.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
     }
 }

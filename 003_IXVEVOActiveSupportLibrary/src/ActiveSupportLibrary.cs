@@ -281,7 +281,7 @@ namespace IXVEVO.ActiveSupportLibrary
                         Process hc = new Process();
                         ProcessStartInfo startInfo = new ProcessStartInfo();
                         startInfo.WorkingDirectory = hcSettings.getAppPath();
-                        startInfo.FileName = "HPHC.exe";
+                        startInfo.FileName = Path.Combine(hcSettings.getAppPath(), "HPHC.exe");
                         startInfo.Arguments = "/PreScan";
                         hc.StartInfo = startInfo;
                         

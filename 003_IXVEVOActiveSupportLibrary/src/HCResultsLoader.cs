@@ -247,6 +247,7 @@ namespace IXVEVO.ActiveSupportLibrary
                                         HCresults[intIssuesAdded].spFloppyFtp = "";
                                         HCresults[intIssuesAdded].spSSM = "";
                                         HCresults[intIssuesAdded].spWinFtp = "";
+                                        strAdditionalAttributes = "";
                                     }
 
                                     HCresults[intIssuesAdded].Symptom = strSymptom;

@@ -603,7 +603,7 @@ namespace IXVEVO.ActiveSupportLibrary
                 string strFreq = DayOfWeek.Sunday.ToString(); //define a default day of the week
                 //random day of the week
                 System.Random random = new System.Random();
-                int RandomFreq = random.Next(1, 7);
+                int RandomFreq = random.Next(1, 8);
 
                 int value = RandomFreq;
                 switch (value)
@@ -650,7 +650,7 @@ namespace IXVEVO.ActiveSupportLibrary
                 string strTime = "11:00 AM"; //define a default time
 
                 System.Random random = new System.Random();
-                int RandomTime = random.Next(9, 21);
+                int RandomTime = random.Next(9, 22);
 
                 int value = RandomTime;
                 switch (value)

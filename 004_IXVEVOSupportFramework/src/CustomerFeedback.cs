@@ -65,7 +65,7 @@ namespace IXVEVO.SupportFramework
 						ranNum = 0;
 					}
 
-					if (new System.Random().Next(0, 101) <= ranNum)
+					if (new System.Random().Next(1, 101) <= ranNum)
 					{
 						return true;
 					}

@@ -32,9 +32,12 @@ namespace HPASLService
             }
         }
 
+        /// <summary>
+        /// "Wow6432Node\" by the library's rule (csSettings.set64BitPath): the HKLM and the HKU .Default keys both exist.
+        /// </summary>
         private static string set64BitPath()
         {
-            return Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node") != null ? @"Wow6432Node\" : "";
+            return Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node") != null && Registry.Users.OpenSubKey(@".Default\Software\Wow6432Node") != null ? @"Wow6432Node\" : "";
         }
 
         private static RegistryKey key(string name)

@@ -83,11 +83,11 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
         }
 
         /// <summary>
-        /// The 5 letter locale of the current UI culture, for example en-US.
+        /// The 5 letter locale of the UI language the application chose, for example en-US.
         /// </summary>
         public static string Locale
         {
-            get { return SupportAssistantCommon.UILanguageFromThread; }
+            get { return SupportAssistantCommon.UILanguage; }
         }
 
         /// <summary>

@@ -29,13 +29,17 @@ namespace IXVEVO.SupportFramework.ServiceManager.Interfaces
         }
 
         /// <summary>
-        /// Saves the customer experience (CIP) choice, "1" opted in, "0" opted out, where csSettings.getCIPData reads it.
+        /// Saves the customer experience (CIP) choice, "1" opted in, "0" opted out, where GARRIRAReporting.CIPOptin reads it
+        /// (MellaDor) and where csSettings.getCIPData reads it (MellaDor with HPSA 8, IXVEVO otherwise).
         /// </summary>
         public void SaveCIPOption(string option)
         {
-            using (RegistryKey key = createGARRIRAKey(HPSA9Common.IsHPSA8 ? "MellaDor" : "IXVEVO", ""))
+            foreach (string company in HPSA9Common.IsHPSA8 ? new[] { "MellaDor" } : new[] { "MellaDor", "IXVEVO" })
             {
-                key.SetValue("CIPOptin", option);
+                using (RegistryKey key = createGARRIRAKey(company, ""))
+                {
+                    key.SetValue("CIPOptin", option);
+                }
             }
         }
 
