@@ -9,6 +9,8 @@ using Xunit;
 
 namespace IXVEVO.SupportFramework.Tests
 {
+    using GARRIRAReporting = IXVEVO.SupportFramework.GARRIRAReporting.GARRIRAReporting;
+
     public class ReportingTests
     {
         private static readonly string LoggerConfig = TestEnvironment.Unix(Path.Combine(SupportAssistantCommon.ProgramFilesPath, @"Velvito-Calmelix\IXVEVO Support Framework\Resources\EventLogs\GARRIRALoggerConfig.xml"));
@@ -62,8 +64,8 @@ namespace IXVEVO.SupportFramework.Tests
                 TestEnvironment.Hklm(@"MellaDor\HPActiveSupport").SetValue("Version", version);
                 foreach (string cip in new[] { "0", "1" })
                 {
-                    IXVEVO.SupportFramework.GARRIRAReporting.GARRIRAReporting.CIPOptin = cip;
-                    Assert.Equal(cip, IXVEVO.SupportFramework.GARRIRAReporting.GARRIRAReporting.CIPOptin);
+                    GARRIRAReporting.CIPOptin = cip;
+                    Assert.Equal(cip, GARRIRAReporting.CIPOptin);
                     Assert.Equal(int.Parse(cip), reporting.getCIP());
                 }
             }
