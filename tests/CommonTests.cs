@@ -37,6 +37,18 @@ namespace IXVEVO.SupportFramework.Tests
             Assert.Equal("0", SupportAssistantCommon.NotifyTray);
             Assert.EndsWith(Path.Combine("MellaDor", @"IXVEVO Support Framework\"), SupportAssistantCommon.MainAppPath);
             Assert.Equal(Path.Combine(SupportAssistantCommon.MainAppPath, @"Logs\"), SupportAssistantCommon.LogsPath);
+
+            // without the HPHC key the action log keeps its default path
+            typeof(SupportAssistantCommon).GetField("_actionLogsPath", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"Software\MellaDor\HPActiveSupport\HPHC");
+            try
+            {
+                Assert.Equal(Path.Combine(SupportAssistantCommon.CommonLogPath, @"Devices\ActionLog.xml"), SupportAssistantCommon.ActionLogsPath);
+            }
+            finally
+            {
+                TestEnvironment.Seed();
+            }
         }
 
         [Fact]
@@ -169,7 +181,7 @@ namespace IXVEVO.SupportFramework.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllText(file, "<SearchConfig><Sources><Source name='kb' type='web' Localize='SEARCH_KB'><Endpoint>https://search.example/kb</Endpoint></Source>" +
                 "<Source name='hidden' type='web'><Endpoint>x</Endpoint></Source></Sources>" +
-                "<Catalogs><Language name='en-US'><Default>consumer</Default><GB>uk</GB></Language></Catalogs></SearchConfig>");
+                "<Catalogs><Language name='en-US'><!-- UK --><Default>consumer</Default><GB>gb</GB><!-- and Ireland --><GB>uk</GB></Language></Catalogs></SearchConfig>");
 
             SearchConfig.Instance.Reload();
 
@@ -207,6 +219,24 @@ namespace IXVEVO.SupportFramework.Tests
                 DebugLog.IsDebug = false;
             }
             Assert.Equal("False", TestEnvironment.Hklm(@"Contoso\HPSATest").GetValue("debug"));
+
+            // turned on through the property where the key and the log folder do not exist yet
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"Software\Contoso\HPSATest");
+            DebugLog.LogFolder = Path.Combine(folder, "new");
+            try
+            {
+                DebugLog.Init("CommonTests");
+                DebugLog.IsDebug = true;
+                DebugLog.LogDebugMessage("a message after turning it on");
+                DebugLog.Flush();
+
+                Assert.Equal("True", TestEnvironment.Hklm(@"Contoso\HPSATest").GetValue("debug"));
+                Assert.Contains("a message after turning it on", File.ReadAllText(Path.Combine(folder, "new", "CommonTests.log")));
+            }
+            finally
+            {
+                DebugLog.IsDebug = false;
+            }
         }
 
         [Fact]

@@ -72,6 +72,7 @@ namespace IXVEVO.SupportFramework.Common
                 if (userSettings != null)
                 {
                     string RSFile = Convert.ToString(userSettings.GetValue(@"RStonePost", ""));
+                    userSettings.Close();
                     result = getINIValue(RSFile, "PCSUBBRAND=");
                 }
             }
@@ -93,7 +94,7 @@ namespace IXVEVO.SupportFramework.Common
                     string rs = rd.ReadToEnd();
                     rd.Close();
                     int iPos = rs.ToLower().IndexOf(searchStr.ToLower());
-                    if (iPos > 0)
+                    if (iPos >= 0)
                     {
                         int iEnd = rs.IndexOf("\r", iPos);
                         if (iEnd > 0)
@@ -171,6 +172,7 @@ namespace IXVEVO.SupportFramework.Common
                     }
 
                     byte[] smbios = (byte[])rkey.GetValue("SMBiosData");
+                    rkey.Close();
                     string smbios1 = Encoding.Default.GetString(smbios);
 
                     // read feature byte

@@ -10,6 +10,8 @@ namespace IXVEVO.SupportFramework.Common
     {
         static UEFIDiagnosticResult _instance = null;
         static object _lock = new object();
+        // true while the system partition stays mounted by GetUEFIResultDir
+        bool _mounted = false;
 
         private UEFIDiagnosticResult() { }
         public static UEFIDiagnosticResult Instance
@@ -63,7 +65,7 @@ namespace IXVEVO.SupportFramework.Common
                 }
             }
 
-            if (Directory.Exists(dir) && IsGPT())
+            if (_mounted && Directory.Exists(dir) && IsGPT())
             {
                 int matchPos = dir.IndexOf(':');
                 if (matchPos > 0)
@@ -77,6 +79,7 @@ namespace IXVEVO.SupportFramework.Common
                     unMount.Start();
                     unMount.WaitForExit();
                     unMount.Close();
+                    _mounted = false;
                 }
             }
 
@@ -90,6 +93,7 @@ namespace IXVEVO.SupportFramework.Common
             string dir = string.Empty;
             string hpuDir = string.Empty;
             DriveInfo[] drives = DriveInfo.GetDrives();
+            _mounted = false;
             if (IsGPT())
             {
                 hpuDir = "EFI\\IXVEVO\\SystemDiags\\";
@@ -120,6 +124,7 @@ namespace IXVEVO.SupportFramework.Common
                         mount.Start();
                         mount.WaitForExit();
                         mount.Close();
+                        _mounted = true;
                     }
                 }
             }
@@ -141,13 +146,19 @@ namespace IXVEVO.SupportFramework.Common
         private bool IsGPT()
         {
             bool result = false;
-            ManagementObjectSearcher mos = new ManagementObjectSearcher("Select * from Win32_DiskPartition WHERE Index = 0");
-            foreach (ManagementObject mo in mos.Get())
+            using (ManagementObjectSearcher mos = new ManagementObjectSearcher("Select * from Win32_DiskPartition WHERE Index = 0"))
+            using (ManagementObjectCollection partitions = mos.Get())
             {
-                if (mo["Type"].ToString().StartsWith("GPT"))
+                foreach (ManagementObject mo in partitions)
                 {
-                    result = true;
-                    break;
+                    using (mo)
+                    {
+                        if (mo["Type"].ToString().StartsWith("GPT"))
+                        {
+                            result = true;
+                            break;
+                        }
+                    }
                 }
             }
             return result;

@@ -17,10 +17,16 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
             try
             {
                 //check for Wow6432Node Key
-                if (Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node") != null)
+                using (RegistryKey machineKey = Registry.LocalMachine.OpenSubKey(@"Software\Wow6432Node"))
                 {
-                    if (Registry.Users.OpenSubKey(@".Default\Software\Wow6432Node") != null)
-                        return @"Wow6432Node\";
+                    if (machineKey != null)
+                    {
+                        using (RegistryKey userKey = Registry.Users.OpenSubKey(@".Default\Software\Wow6432Node"))
+                        {
+                            if (userKey != null)
+                                return @"Wow6432Node\";
+                        }
+                    }
                 }
                 return "";
             }
@@ -39,7 +45,10 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
             {
                 try
                 {
-                    return (string)Registry.LocalMachine.OpenSubKey(@"Software\" + Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC").GetValue("test_lang", "False");
+                    using (RegistryKey hphcKey = Registry.LocalMachine.OpenSubKey(@"Software\" + Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC"))
+                    {
+                        return (string)hphcKey.GetValue("test_lang", "False");
+                    }
                 }
                 catch
                 {
@@ -99,8 +108,11 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
             {
                 try
                 {
-                    string productLine = (string)Registry.LocalMachine.OpenSubKey(@"Software\" + Set64BitPath() + @"MellaDor\HPActiveSupport\HPSI").GetValue("ProductLine", "");
-                    return productLine.Length > 2 ? productLine.Substring(0, 2) : productLine;
+                    using (RegistryKey hpsiKey = Registry.LocalMachine.OpenSubKey(@"Software\" + Set64BitPath() + @"MellaDor\HPActiveSupport\HPSI"))
+                    {
+                        string productLine = (string)hpsiKey.GetValue("ProductLine", "");
+                        return productLine.Length > 2 ? productLine.Substring(0, 2) : productLine;
+                    }
                 }
                 catch
                 {

@@ -32,8 +32,8 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
         {
             get
             {
-                string versionString = (string)Registry.LocalMachine.OpenSubKey(@"Software\" + (SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport")).
-                                   GetValue("Version", "0.0.0.0");
+                string versionString = (string)Registry.LocalMachine.OpenSubKey(@"Software\" + (SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport"))?.
+                                   GetValue("Version", "0.0.0.0") ?? "0.0.0.0";
                 return versionString;
             }
         }
@@ -46,8 +46,8 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
         {
             get
             {
-                string versionString = (string)Registry.LocalMachine.OpenSubKey(@"Software\" + (SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport")).
-                                   GetValue("PatchVersion", "");
+                string versionString = (string)Registry.LocalMachine.OpenSubKey(@"Software\" + (SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport"))?.
+                                   GetValue("PatchVersion", "") ?? "";
                 return versionString;
             }
         }
@@ -406,7 +406,7 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
                 string path = Path.Combine(CommonLogPath, @"Devices\ActionLog.xml");
                 using (var hphcKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\" + SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC"))
                 {
-                    var pathInRegistry = (string)hphcKey.GetValue("ActionLogPath", "");
+                    var pathInRegistry = (string)hphcKey?.GetValue("ActionLogPath", "");
                     if (!string.IsNullOrEmpty(pathInRegistry) && File.Exists(pathInRegistry))
                     {
                         path = pathInRegistry;
@@ -419,7 +419,7 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
             set
             {
                 _actionLogsPath = value;
-                using (var hphcKey = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\" + SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC", true))
+                using (var hphcKey = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\" + SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC"))
                 {
                     hphcKey.SetValue("ActionLogPath", value);
                 }
@@ -512,8 +512,8 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
         {
             get
             {
-                return (string)Registry.LocalMachine.OpenSubKey(@"Software\" + (SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC")).
-                                   GetValue("Frequency", "Daily");
+                return (string)Registry.LocalMachine.OpenSubKey(@"Software\" + (SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC"))?.
+                                   GetValue("Frequency", "Daily") ?? "Daily";
             }
         }
 
@@ -522,8 +522,8 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
             get
             {
                 //application properties - The time at which HPSA Analysis should run. (1 to 24)
-                return (string)Registry.LocalMachine.OpenSubKey(@"Software\" + (SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC")).
-                                   GetValue("RunTime", "1");
+                return (string)Registry.LocalMachine.OpenSubKey(@"Software\" + (SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC"))?.
+                                   GetValue("RunTime", "1") ?? "1";
             }
         }
 

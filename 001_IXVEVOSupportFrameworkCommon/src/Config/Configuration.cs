@@ -114,16 +114,19 @@ namespace IXVEVO.SupportFramework.Common.Config
 					Load();
 				}
 
-				if (_loadGeneralConfig)
+				lock (_instanceLock)
 				{
-					if (DebugLog.IsDebug)
+					if (_loadGeneralConfig)
 					{
-						DebugLog.LogDebugMessage("[Configuration] [GeneralConfig] Load General config since it hasn't been loaded yet.", DebugLog.IndentType.None);
-					}
+						if (DebugLog.IsDebug)
+						{
+							DebugLog.LogDebugMessage("[Configuration] [GeneralConfig] Load General config since it hasn't been loaded yet.", DebugLog.IndentType.None);
+						}
 
-					_generalConfig = new General();
-					_generalConfig.Load(_GARRIRAConfig);
-					_loadGeneralConfig = false;
+						_generalConfig = new General();
+						_generalConfig.Load(_GARRIRAConfig);
+						_loadGeneralConfig = false;
+					}
 				}
 
 				return _generalConfig;
@@ -144,16 +147,19 @@ namespace IXVEVO.SupportFramework.Common.Config
 					Load();
 				}
 
-				if (_loadWarrantyConfig)
+				lock (_instanceLock)
 				{
-					if (DebugLog.IsDebug)
+					if (_loadWarrantyConfig)
 					{
-						DebugLog.LogDebugMessage("[Configuration] [WarrantyConfig] Load Warranty config since it hasn't been loaded yet.", DebugLog.IndentType.None);
-					}
+						if (DebugLog.IsDebug)
+						{
+							DebugLog.LogDebugMessage("[Configuration] [WarrantyConfig] Load Warranty config since it hasn't been loaded yet.", DebugLog.IndentType.None);
+						}
 
-					_warrantyConfig = new Warranty();
-					_warrantyConfig.Load();
-					_loadWarrantyConfig = false;
+						_warrantyConfig = new Warranty();
+						_warrantyConfig.Load();
+						_loadWarrantyConfig = false;
+					}
 				}
 
 				return _warrantyConfig;
@@ -1070,12 +1076,15 @@ namespace IXVEVO.SupportFramework.Common.Config
 				int i = 1;
 
 				List<Resource> res = new List<Resource>();			
-				foreach (Resource resource in resources)
+				lock (_classLock)
 				{
-					if (resource.IsValidForDevice(deviceSN, isRemote))
+					foreach (Resource resource in resources)
 					{
-						res.Add(resource);
-						sing.Append(string.Format("({0}) {1}; ", i++, resource.Name));
+						if (resource.IsValidForDevice(deviceSN, isRemote))
+						{
+							res.Add(resource);
+							sing.Append(string.Format("({0}) {1}; ", i++, resource.Name));
+						}
 					}
 				}
 
@@ -1101,11 +1110,14 @@ namespace IXVEVO.SupportFramework.Common.Config
 					return null;
 				}
 
-				for (int i = 0; i < resources.Count; i++)
+				lock (_classLock)
 				{
-					if (string.Compare(resources[i].Name, name, true) == 0)
+					for (int i = 0; i < resources.Count; i++)
 					{
-						return resources[i];
+						if (string.Compare(resources[i].Name, name, true) == 0)
+						{
+							return resources[i];
+						}
 					}
 				}
 
@@ -1269,32 +1281,36 @@ namespace IXVEVO.SupportFramework.Common.Config
 				{ 
 					string _HKLM_PATH = "Software\\" + SharedCommon.Set64BitPath()  + "Velvito-Calmelix\\HPActiveSupport\\Devices";
 
-					RegistryKey hklmDevicesKey = Registry.LocalMachine.OpenSubKey(_HKLM_PATH);
-					if (hklmDevicesKey != null)
+					using (RegistryKey hklmDevicesKey = Registry.LocalMachine.OpenSubKey(_HKLM_PATH))
 					{
-						string[] keys = hklmDevicesKey.GetSubKeyNames();
-						if (keys != null)
+						if (hklmDevicesKey != null)
 						{
-							foreach (string serialNumber in keys)
+							string[] keys = hklmDevicesKey.GetSubKeyNames();
+							if (keys != null)
 							{
-								HKLM_SN_List.Add(serialNumber);
+								foreach (string serialNumber in keys)
+								{
+									HKLM_SN_List.Add(serialNumber);
+								}
 							}
 						}
 					}
 
 					const string HKCU_PATH = @"Software\Velvito-Calmelix\GARRIRA\Devices";
 
-					RegistryKey hkcuDevicesKey = Registry.CurrentUser.OpenSubKey(HKCU_PATH);
-					if (hkcuDevicesKey != null)
+					using (RegistryKey hkcuDevicesKey = Registry.CurrentUser.OpenSubKey(HKCU_PATH))
 					{
-						HKCU_SN_List = new List<string>();
-
-						string[] keys = hkcuDevicesKey.GetSubKeyNames();
-						if (keys != null)
+						if (hkcuDevicesKey != null)
 						{
-							foreach (string serialNumber in keys)
+							HKCU_SN_List = new List<string>();
+
+							string[] keys = hkcuDevicesKey.GetSubKeyNames();
+							if (keys != null)
 							{
-								HKCU_SN_List.Add(serialNumber);
+								foreach (string serialNumber in keys)
+								{
+									HKCU_SN_List.Add(serialNumber);
+								}
 							}
 						}
 					}
@@ -1796,10 +1812,12 @@ namespace IXVEVO.SupportFramework.Common.Config
 						try
 						{
 							string path2 = "Software\\" + SharedCommon.Set64BitPath() + @"Velvito-Calmelix\HPSATest";
-							RegistryKey testModeKey = Registry.LocalMachine.OpenSubKey(path2);
-							if (testModeKey != null)
+							using (RegistryKey testModeKey = Registry.LocalMachine.OpenSubKey(path2))
 							{
-								isTestMode = (string.Compare((string)testModeKey.GetValue("ConfigResourceOverride", "false"), "true", true) == 0);
+								if (testModeKey != null)
+								{
+									isTestMode = (string.Compare((string)testModeKey.GetValue("ConfigResourceOverride", "false"), "true", true) == 0);
+								}
 							}
 						}
 						catch
@@ -1820,15 +1838,16 @@ namespace IXVEVO.SupportFramework.Common.Config
 					}
 
 					string _devicePath2 = "Software\\" + SharedCommon.Set64BitPath() + @"Velvito-Calmelix\HPActiveSupport\Devices\";
-					RegistryKey devicesKey = Registry.LocalMachine.OpenSubKey(_devicePath2 + serialNumber);
-
-					if (devicesKey != null)
+					using (RegistryKey devicesKey = Registry.LocalMachine.OpenSubKey(_devicePath2 + serialNumber))
 					{
-						string productType = (string)devicesKey.GetValue("ProductType", string.Empty);
-						List<string> manuallyAddedTypes = new List<string>() { "2", "3", "4", "5" };
-						if (manuallyAddedTypes.Contains(productType))
+						if (devicesKey != null)
 						{
-							return true;
+							string productType = (string)devicesKey.GetValue("ProductType", string.Empty);
+							List<string> manuallyAddedTypes = new List<string>() { "2", "3", "4", "5" };
+							if (manuallyAddedTypes.Contains(productType))
+							{
+								return true;
+							}
 						}
 					}
 
@@ -2100,6 +2119,9 @@ namespace IXVEVO.SupportFramework.Common.Config
 		[DllImport("Advapi32.dll", EntryPoint = "RegQueryValueEx", CharSet = CharSet.Auto, SetLastError = true)]
 		private static extern int RegQueryValueEx(IntPtr hKey, string lpValueName, int lpReserved, out uint lpType, StringBuilder lpData, ref uint lpcbData);
 
+		[DllImport("Advapi32.dll", EntryPoint = "RegCloseKey", SetLastError = true)]
+		private static extern int RegCloseKey(IntPtr hKey);
+
 		public static bool CheckChildrenDependency(List<string> children, string deviceSerialNumber, bool isRemote)
 		{
 			if (children == null)
@@ -2262,6 +2284,10 @@ namespace IXVEVO.SupportFramework.Common.Config
 			}
 
 			bool ret = hKey != IntPtr.Zero;
+			if (ret)
+			{
+				RegCloseKey(hKey);
+			}
 			if (minus)
 			{
 				return !ret;
@@ -2309,7 +2335,9 @@ namespace IXVEVO.SupportFramework.Common.Config
 				StringBuilder registryValue = new StringBuilder("".PadLeft(1024));
 				uint dataType = 0;
 				uint size = 1024;
-				if (RegQueryValueEx(hKey, valName, 0, out dataType, registryValue, ref size) == ERROR_SUCCESS)
+				int queried = RegQueryValueEx(hKey, valName, 0, out dataType, registryValue, ref size);
+				RegCloseKey(hKey);
+				if (queried == ERROR_SUCCESS)
 				{
 					bool finalret = false;
 					if (val.Contains("||"))
@@ -2379,6 +2407,7 @@ namespace IXVEVO.SupportFramework.Common.Config
 				uint size = 1024;
 
 				int ret2 = RegQueryValueEx(hKey, valName, 0, out dataType, registryValue, ref size);
+				RegCloseKey(hKey);
 
 				bool finalret = false;
 				if (ret2 == ERROR_SUCCESS)

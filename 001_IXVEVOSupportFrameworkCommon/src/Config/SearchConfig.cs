@@ -110,6 +110,8 @@ namespace IXVEVO.SupportFramework.Common.Config
 
             string ConfigFile = Path.Combine(SupportAssistantCommon.MainAppPath, @"Resources\Search_Config.xml");
             XmlDocument config = new XmlDocument();
+            sources = null;
+            profiles.LanguageToProfiles.Clear();
 
             if (!File.Exists(ConfigFile))
             {
@@ -172,9 +174,9 @@ namespace IXVEVO.SupportFramework.Common.Config
                 profile.DefaultProfile = (language["Default"] == null) ? string.Empty : language["Default"].InnerText;
                 foreach (XmlNode childNode in language.ChildNodes)
                 {
-                    if (string.Compare(childNode.Name, "Default", true) != 0)
+                    if (childNode.NodeType == XmlNodeType.Element && string.Compare(childNode.Name, "Default", true) != 0)
                     {
-                        profile.LocationToProfile.Add(childNode.Name, childNode.InnerText);
+                        profile.LocationToProfile[childNode.Name] = childNode.InnerText;
                     }
                 }
                 string lang = (language.Attributes["name"] == null) ? string.Empty : language.Attributes["name"].Value;

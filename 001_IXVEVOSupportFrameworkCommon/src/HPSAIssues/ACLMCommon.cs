@@ -15,7 +15,10 @@ namespace IXVEVO.SupportFramework.Common.HPSAIssues
         {
             get
             {
-                return (string)Registry.LocalMachine.OpenSubKey(@"Software\" + SharedCommon.Set64BitPath() + @"MellaDor\CPSS\ActiveCheck").GetValue("Path");
+                using (RegistryKey activeCheckKey = Registry.LocalMachine.OpenSubKey(@"Software\" + SharedCommon.Set64BitPath() + @"MellaDor\CPSS\ActiveCheck"))
+                {
+                    return (string)activeCheckKey.GetValue("Path");
+                }
             }
         }
 
@@ -26,7 +29,10 @@ namespace IXVEVO.SupportFramework.Common.HPSAIssues
         {
             get
             {
-                return (string)Registry.LocalMachine.OpenSubKey(@"Software\" + SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC").GetValue("Path") + @"guid\";
+                using (RegistryKey hphcKey = Registry.LocalMachine.OpenSubKey(@"Software\" + SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\HPHC"))
+                {
+                    return (string)hphcKey.GetValue("Path") + @"guid\";
+                }
             }
         }
     }

@@ -55,13 +55,13 @@ namespace IXVEVO.SupportFramework.Common.HPSAIssues
                     paramString.Append(
                         "&lg=" + IXVEVO.SupportFramework.Common.AppProperties.SupportAssistantCommon.UILanguage);
                     paramString.Append("&sysId=" + IXVEVO.SupportFramework.Common.AppProperties.SharedCommon.SysId);
-                    paramString.Append("&pn=" + prodNum);
+                    paramString.Append("&pn=" + System.Web.HttpUtility.UrlEncode(prodNum));
                     paramString.Append("&pl=" + IXVEVO.SupportFramework.Common.AppProperties.SharedCommon.ProductLine2LetterCode);
                     paramString.Append("&hpsa=" +
                                        IXVEVO.SupportFramework.Common.AppProperties.SupportAssistantCommon.
                                            ApplicationVersion);
                     paramString.Append("&os=" + IXVEVO.SupportFramework.Common.SystemInformation.OSInformation.IISOSVersion);
-                    paramString.Append("&name=" + action.SPName);
+                    paramString.Append("&name=" + System.Web.HttpUtility.UrlEncode(action.SPName));
                     paramString.Append("&returnCd=" + action.SPExitCode);
                     paramString.Append("&hpsaRc=" + (int)action.Result);
                     paramString.Append("&dt=" + action.DownloadTime);
@@ -84,12 +84,12 @@ namespace IXVEVO.SupportFramework.Common.HPSAIssues
                     {
                         if (!string.IsNullOrEmpty(action.Mode))
                         {
-                            paramString.Append("&mode=" + action.Mode);
+                            paramString.Append("&mode=" + System.Web.HttpUtility.UrlEncode(action.Mode));
                         }
 
                         if (!string.IsNullOrEmpty(action.Auto))
                         {
-                            paramString.Append("&auto=" + action.Auto);
+                            paramString.Append("&auto=" + System.Web.HttpUtility.UrlEncode(action.Auto));
                         }
                     }
 
@@ -198,13 +198,13 @@ namespace IXVEVO.SupportFramework.Common.HPSAIssues
                     paramString.Append(
                         "&lg=" + IXVEVO.SupportFramework.Common.AppProperties.SupportAssistantCommon.UILanguage);
                     paramString.Append("&sysId=");
-                    paramString.Append("&pn=" + device.ProductNumber);
-                    paramString.Append("&pl=" + device.ProductLineCode);
+                    paramString.Append("&pn=" + System.Web.HttpUtility.UrlEncode(device.ProductNumber));
+                    paramString.Append("&pl=" + System.Web.HttpUtility.UrlEncode(device.ProductLineCode));
                     paramString.Append("&hpsa=" +
                                        IXVEVO.SupportFramework.Common.AppProperties.SupportAssistantCommon.
                                            ApplicationVersion);
                     paramString.Append("&os=" + IXVEVO.SupportFramework.Common.SystemInformation.OSInformation.IISOSVersion);
-                    paramString.Append("&name=" + action.SoftwareId);
+                    paramString.Append("&name=" + System.Web.HttpUtility.UrlEncode(action.SoftwareId));
                     paramString.Append("&returnCd=" + action.SPExitCode);
                     paramString.Append("&hpsaRc=" + (int)action.Result);
                     paramString.Append("&dt=" + action.DownloadTime);
@@ -355,6 +355,8 @@ namespace IXVEVO.SupportFramework.Common.HPSAIssues
             }
             catch (Exception ex)
             {
+                // the response of the error is closed in finally too
+                objReponse = (ex as System.Net.WebException)?.Response;
                 // The CTS would return 404 not found which is expected.
                 // If the exception message no 404 found, it means the connection to the server have problem
                 if (ex.Message.Contains("404") || ex.Message.Contains("Not Found"))
@@ -387,16 +389,18 @@ namespace IXVEVO.SupportFramework.Common.HPSAIssues
 
         private static string GetSesstionId()
         {
-            Microsoft.Win32.RegistryKey rkBase_SF = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\" + IXVEVO.SupportFramework.Common.AppProperties.SharedCommon.Set64BitPath() +
-                                  "MellaDor\\HPActiveSupport\\GARRIRA\\Progress");
-            if (rkBase_SF != null)
+            using (Microsoft.Win32.RegistryKey rkBase_SF = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\" + IXVEVO.SupportFramework.Common.AppProperties.SharedCommon.Set64BitPath() +
+                                  "MellaDor\\HPActiveSupport\\GARRIRA\\Progress"))
             {
-                object oTime = rkBase_SF.GetValue("sessionId");
-                if (oTime != null)
+                if (rkBase_SF != null)
                 {
-                    return oTime.ToString();
+                    object oTime = rkBase_SF.GetValue("sessionId");
+                    if (oTime != null)
+                    {
+                        return oTime.ToString();
+                    }
+                    return "";
                 }
-                return "";
             }
             return "";
         }

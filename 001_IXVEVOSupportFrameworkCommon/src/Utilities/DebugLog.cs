@@ -83,15 +83,20 @@ namespace IXVEVO.SupportFramework.Common.Utilities
             set
             {
                 m_IsDebug = value;
-                if (m_DebugFlagRegkey != null)
+                // once Init has named the log file, also where the debug key did not exist yet
+                if (m_logFileFullName != null)
                 {
                     try
                     {
-                        m_DebugFlagRegkey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(m_DebugFlagRegKeyPath, true);
+                        m_DebugFlagRegkey = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(m_DebugFlagRegKeyPath);
                         m_DebugFlagRegkey.SetValue("debug", m_IsDebug.ToString());
                         m_DebugFlagRegkey.Flush();
                         m_DebugFlagRegkey.Close();
 
+                        if (m_IsDebug)
+                        {
+                            Directory.CreateDirectory(m_LogFolder);
+                        }
                         InitializeLog(false);
                     }
                     catch (Exception)
@@ -326,6 +331,12 @@ namespace IXVEVO.SupportFramework.Common.Utilities
                 }
 
                 FlushEntered = false;
+
+                // a message added before the flag was cleared found the flush busy: write it now
+                if (!exception && m_Messages.Count > 0)
+                {
+                    new System.Threading.Thread(FlushNoWait).Start();
+                }
             }
         }
 

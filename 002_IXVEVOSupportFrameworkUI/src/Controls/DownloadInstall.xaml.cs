@@ -53,25 +53,25 @@ namespace IXVEVO.SupportFramework.UI.Controls
 
         #region ExcutingStepProperty
 
-        private static int _laststep;
+        private int _laststep;
 
-        private static int _lastupdateIndex = -1;
-        private static Storyboard _restorepointStoryboard;
-        private static Storyboard _checkingSpaceStoryboard;
-        private static Storyboard _connectingStoryboard;
-        private static Storyboard _downloadingStoryboard;
-        private static Storyboard _installingStoryboard;
-        private static Storyboard _doneStoryboard;
-        private static Color _blueanimation;
-        private static Color _defaultcolor;
+        private int _lastupdateIndex = -1;
+        private Storyboard _restorepointStoryboard;
+        private Storyboard _checkingSpaceStoryboard;
+        private Storyboard _connectingStoryboard;
+        private Storyboard _downloadingStoryboard;
+        private Storyboard _installingStoryboard;
+        private Storyboard _doneStoryboard;
+        private Color _blueanimation;
+        private Color _defaultcolor;
 
-        private static Image _step1Image;
-        private static Image _step2Image;
-        private static Image _step3Image;
+        private Image _step1Image;
+        private Image _step2Image;
+        private Image _step3Image;
 
-        private static Image[] _updateImages;
-        private static DockPanel[] _updatePanels;
-        private static ProgressBar[] _progressBars;
+        private Image[] _updateImages;
+        private DockPanel[] _updatePanels;
+        private ProgressBar[] _progressBars;
 
         public int ExcutingStep
         {
@@ -171,14 +171,15 @@ namespace IXVEVO.SupportFramework.UI.Controls
         private static void OnExcutingStepChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var step = (int)e.NewValue;
+            var control = (DownloadInstall)d;
 
-            SetStepsOpacity(step);
-            PlayAnimation(step);
+            control.SetStepsOpacity(step);
+            control.PlayAnimation(step);
         }
 
         private static void OnSuccessStepChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SetSuccessImage((int)e.NewValue);
+            ((DownloadInstall)d).SetSuccessImage((int)e.NewValue);
         }
 
         private static void OnFailStepChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -186,7 +187,7 @@ namespace IXVEVO.SupportFramework.UI.Controls
             _ = (int)e.NewValue;
         }
 
-        private static void SetStepsOpacity(int step)
+        private void SetStepsOpacity(int step)
         {
             if (step ==2)
             {
@@ -205,7 +206,7 @@ namespace IXVEVO.SupportFramework.UI.Controls
         /// If more updates are added in not the right order, the whole
         /// panel gets messed up bad
         /// </summary>
-        private static void PlayAnimation(int step)
+        private void PlayAnimation(int step)
         {
             if (step > 0)
             {
@@ -309,7 +310,7 @@ namespace IXVEVO.SupportFramework.UI.Controls
             }
         }
 
-        private static void SetSuccessImage(int step)
+        private void SetSuccessImage(int step)
         {
 
             if (step > 0)
@@ -369,12 +370,12 @@ namespace IXVEVO.SupportFramework.UI.Controls
         }
         #endregion TranslatedUpdateComponents
 
-        private static int _totalupdates = 0;
+        private int _totalupdates = 0;
         private int imageIndex;
         private int panelIndex;
-        private static int _updateimageIndex = 0;
-        private static int _updatepanelIndex = 0;
-        private static int _progressBarIndex;
+        private int _updateimageIndex = 0;
+        private int _updatepanelIndex = 0;
+        private int _progressBarIndex;
 
         private void UpdatesPanel_Loaded(object sender, RoutedEventArgs e)
         {

@@ -13,18 +13,18 @@ namespace IXVEVO.SupportFramework.UI.Controls
     public partial class HealthScan : UserControl
     {
         #region Fields
-        private static Storyboard _contactStoryboard;
-        private static Storyboard _donwloadStoryboard;
-        private static Storyboard _gatheringStoryboard;
-        private static Storyboard _analysisStoryboard;
-        private static Storyboard _reportStoryboard;
-        private static Storyboard _doneStoryboard;
+        private Storyboard _contactStoryboard;
+        private Storyboard _donwloadStoryboard;
+        private Storyboard _gatheringStoryboard;
+        private Storyboard _analysisStoryboard;
+        private Storyboard _reportStoryboard;
+        private Storyboard _doneStoryboard;
         
-        private static Image _step1Image;
-        private static Image _step2Image;
-        private static Image _step3Image;
-        private static Image _step4Image;
-        private static Image _step5Image;
+        private Image _step1Image;
+        private Image _step2Image;
+        private Image _step3Image;
+        private Image _step4Image;
+        private Image _step5Image;
         #endregion
 
         public HealthScan()
@@ -94,7 +94,7 @@ namespace IXVEVO.SupportFramework.UI.Controls
 
         private static void OnExcutingStepChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            PlayAnimation((int)e.NewValue);
+            ((HealthScan)d).PlayAnimation((int)e.NewValue);
 
         }
 
@@ -112,7 +112,7 @@ namespace IXVEVO.SupportFramework.UI.Controls
 
         private static void OnSuccessStepChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SetSuccessImage((int)e.NewValue); 
+            ((HealthScan)d).SetSuccessImage((int)e.NewValue); 
 
         }
 
@@ -130,7 +130,7 @@ namespace IXVEVO.SupportFramework.UI.Controls
 
         private static void OnFailStepChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            SetFailImage((int)e.NewValue);
+            ((HealthScan)d).SetFailImage((int)e.NewValue);
         }
 
         public int FailStep
@@ -148,7 +148,7 @@ namespace IXVEVO.SupportFramework.UI.Controls
         /// change the step animation
         /// </summary>
         /// <param name="step"></param>
-        private static void PlayAnimation( int step)
+        private void PlayAnimation( int step)
         {
            
             switch (step)
@@ -217,7 +217,7 @@ namespace IXVEVO.SupportFramework.UI.Controls
 
         }
 
-        private static void SetFailImage(int step)
+        private void SetFailImage(int step)
         {
             switch (step)
             {
@@ -240,7 +240,7 @@ namespace IXVEVO.SupportFramework.UI.Controls
             }
         }
 
-        private static void SetSuccessImage(int step)
+        private void SetSuccessImage(int step)
         {
             switch (step)
             {

@@ -130,19 +130,23 @@ namespace IXVEVO.SupportFramework.UI.ViewModel
             {
                 using (ManagementObjectSearcher infoCPU = new ManagementObjectSearcher(query))
                 {
-                    ManagementObjectCollection infocCPU = infoCPU.Get();
-
-                    if (infocCPU != null && infocCPU.Count > 0)
+                    using (ManagementObjectCollection infocCPU = infoCPU.Get())
                     {
-                        foreach (ManagementObject info in infocCPU)
+                        if (infocCPU != null && infocCPU.Count > 0)
                         {
-                            foreach (PropertyData p in info.Properties)
+                            foreach (ManagementObject info in infocCPU)
                             {
-                                if (String.Compare(p.Name, "version", true) == 0)
+                                using (info)
                                 {
-                                    return p.Value.ToString();
-                                }
+                                    foreach (PropertyData p in info.Properties)
+                                    {
+                                        if (String.Compare(p.Name, "version", true) == 0)
+                                        {
+                                            return p.Value.ToString();
+                                        }
 
+                                    }
+                                }
                             }
                         }
                     }
