@@ -25,6 +25,12 @@ namespace IXVEVO.SupportFramework.Tests
         {
             Assert.Equal(0xCBF43926L, new CRC32Util().getCRC32("123456789"));
         }
+
+        [Fact]
+        public void SerializedFileWithoutTheServiceIsAnError()
+        {
+            Assert.ThrowsAny<Exception>(() => new FixableIssues().writeSerializedFile("/tmp/fixable.bin"));
+        }
     }
 
     public class ActiveSupportLibraryTests : IClassFixture<HPASLServiceFixture>
@@ -97,6 +103,20 @@ namespace IXVEVO.SupportFramework.Tests
 
             HPASLServiceFixture.Seed(@"MellaDor\CPSS\ActiveCheck", "timestamp", DateTime.Now.AddHours(-2).ToString("yyyyMMddHHmm"));
             Assert.False(library.isHCRunning());
+
+            // keys without a timestamp: nothing runs
+            TestEnvironment.Hklm(@"MellaDor\CPSS\ActiveCheck").DeleteValue("timestamp");
+            TestEnvironment.Hklm(@"MellaDor\CPSS\HPAsset").DeleteValue("timestamp");
+            try
+            {
+                Assert.False(library.isHCRunning());
+                Assert.False(library.isSystemInfoRunning());
+            }
+            finally
+            {
+                HPASLServiceFixture.Seed(@"MellaDor\CPSS\ActiveCheck", "timestamp", "");
+                HPASLServiceFixture.Seed(@"MellaDor\CPSS\HPAsset", "timestamp", "");
+            }
         }
 
         [Fact]
@@ -165,6 +185,17 @@ namespace IXVEVO.SupportFramework.Tests
             Assert.Equal("X1Y2Z3R#ABA", information.ProductNumber);
             Assert.True(information.isSystemRemanufactured);
             Assert.Equal("SVC-1", information.NPCServiceID);
+
+            // a machine without the service ID key
+            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"Software\Velvito-Calmelix\HPActiveSupport\HPSI");
+            try
+            {
+                Assert.Null(library.getSystemInformation().NPCServiceID);
+            }
+            finally
+            {
+                HPASLServiceFixture.Seed(@"Velvito-Calmelix\HPActiveSupport\HPSI", "ServiceID", "SVC-1");
+            }
         }
 
         [Fact]
@@ -195,6 +226,19 @@ namespace IXVEVO.SupportFramework.Tests
             string report = File.ReadAllText(Assert.Single(Directory.GetFiles(cee, "*.cee")));
             Assert.Contains("<attribute name='LaunchPoint' value='HPSA' />", report);
             Assert.Contains("<attribute name='{G1}' value='Title {G1}'/>", report);
+
+            // a short serial number, a title with markup characters, and no health check log: the issue counts as undetected
+            WriteSystemInfo("CND123");
+            File.WriteAllText(service.HPHC + "guid/{G1}.xml", "<LOCALIZATION><SOLUTION>s</SOLUTION><TITLE><en-US>Drivers &amp; BIOS's</en-US></TITLE></LOCALIZATION>");
+            File.Delete(service.Logs + "HealthCheckAC.xml");
+            Directory.Delete(cee, true);
+
+            library.createSendCeementLog(DateTime.Now, false, "HPSA", ActiveSupportLibrary.aslApplication.HealthCheck);
+
+            report = File.ReadAllText(Assert.Single(Directory.GetFiles(cee, "*.cee")));
+            Assert.Contains("<attribute name='SerialNumber' value='123'/>", report);
+            Assert.Contains("<element name='Detected' type='Results' sequence-id='2'>\n</element>", report.Replace("\r", ""));
+            Assert.Contains("<attribute name='{G1}' value='Drivers &amp; BIOS&apos;s'/>", report);
         }
 
         [Fact]
@@ -207,12 +251,14 @@ namespace IXVEVO.SupportFramework.Tests
             tasks.addHPUGetPackagesToLog(new[] { new HCResults { Guid = "{U1}" } });
             tasks.addHCSolutionToLog("{G1}", "start", "5", "0", "auto", "Title");
             tasks.setActionProgress("install", "2", "50");
+            tasks.addHPUPackageResults(new[] { new HCResults { Guid = "{U2}", Symptom = "Audio & video <driver>" } });
 
             Assert.Contains("writeSerializedFile(/tmp/fixable.bin)", service.Calls);
             Assert.Contains("getHPUPackages(True)", service.Calls);
             Assert.Contains("addHPUGetPackagesToLog({U1})", service.Calls);
             Assert.Contains("addHCSolutionToLog({G1}, start, 5, 0, auto, Title)", service.Calls);
             Assert.Contains("setActionProgress(install, 2, 50)", service.Calls);
+            Assert.Contains("<TITLE>Audio &amp; video &lt;driver&gt;</TITLE>", service.Calls);
         }
 
         [Fact]
@@ -255,11 +301,11 @@ namespace IXVEVO.SupportFramework.Tests
             return xml + "<SerialNumber>" + serialNumber + "</SerialNumber><TestResult>" + testResult + "</TestResult></Battery>";
         }
 
-        private void WriteSystemInfo()
+        private void WriteSystemInfo(string serialNumber = "CND12345678")
         {
             File.WriteAllText(service.HPSI + "SystemInfoAA.xml", "<CIM><MESSAGE><MULTIREQ><SIMPLEREQ><IMETHODCALL><IPARAMVALUE>" +
                 "<INSTANCE CLASSNAME='Win32_ComputerSystemProduct'><PROPERTY NAME='Name'><VALUE>Pavilion 15 (X1Y2Z3R#ABA)</VALUE></PROPERTY>" +
-                "<PROPERTY NAME='SKUNumber'><VALUE>X1Y2Z3R#ABA</VALUE></PROPERTY><PROPERTY NAME='IdentifyingNumber'><VALUE>CND12345678</VALUE></PROPERTY></INSTANCE>" +
+                "<PROPERTY NAME='SKUNumber'><VALUE>X1Y2Z3R#ABA</VALUE></PROPERTY><PROPERTY NAME='IdentifyingNumber'><VALUE>" + serialNumber + "</VALUE></PROPERTY></INSTANCE>" +
                 "</IPARAMVALUE></IMETHODCALL></SIMPLEREQ></MULTIREQ></MESSAGE></CIM>");
         }
     }

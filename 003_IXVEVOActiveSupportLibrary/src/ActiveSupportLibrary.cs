@@ -54,7 +54,10 @@ namespace IXVEVO.ActiveSupportLibrary
                                                     "ipc://HPASLService/ActiveSupportLibrary");
 
                 blASL = hcObject.isASLServiceRunning();
-                ChannelServices.UnregisterChannel(clientChannel);
+                if (clientChannel != null)
+                {
+                    ChannelServices.UnregisterChannel(clientChannel);
+                }
 
                 return blASL;
             }
@@ -620,7 +623,7 @@ namespace IXVEVO.ActiveSupportLibrary
         {
             if (SupportEvents)
             { 
-                FileSystemWatcher fsW = new FileSystemWatcher();
+                fsW = new FileSystemWatcher();
                 fsW.Filter = "*.xml";
                 fsW.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.CreationTime;
                 fsW.Path = HCSettings.getLogPath();
@@ -629,6 +632,8 @@ namespace IXVEVO.ActiveSupportLibrary
             }
         }
 
+        // kept for the life of the library, so the events go on
+        FileSystemWatcher fsW;
         DateTime dtHCLastChange;
         DateTime dtBCLastChange;
 
@@ -651,9 +656,10 @@ namespace IXVEVO.ActiveSupportLibrary
             else if (e.Name == "HealthCheckBC.xml")
             {
                 string strHealthStatus = "";
-                if ((getBatteryCheckResults() != null)&&( getBatteryCheckResults().Length>0))
+                BCResults[] batteries = getBatteryCheckResults();
+                if ((batteries != null)&&( batteries.Length>0))
                 {
-                    strHealthStatus = getBatteryCheckResults()[0].HealthStatus;
+                    strHealthStatus = batteries[0].HealthStatus;
                     if (BatteryCheckStatus != strHealthStatus)
                     {
                         OnASLChangeEvent(new AslEventArgs(aslApplication.BatteryCheck));

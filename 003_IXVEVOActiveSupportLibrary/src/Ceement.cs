@@ -132,7 +132,7 @@ namespace IXVEVO.ActiveSupportLibrary
             string serialNumber = hpsInfo.SerialNumber;
             if (serialNumber.Length > 4)
             {
-                serialNumber = serialNumber.Substring(3, 5);
+                serialNumber = serialNumber.Substring(3, Math.Min(5, serialNumber.Length - 3));
             }
             SBceeContent.AppendLine("<element name='Product' type='Description' sequence-id='1'>");
             SBceeContent.AppendLine("<attribute name='SerialNumber' value='" + serialNumber + "'/>");
@@ -176,7 +176,8 @@ namespace IXVEVO.ActiveSupportLibrary
                             sSymptom = xmlGUID.DocumentElement.SelectSingleNode("TITLE/" + HCSettings.getAslLanguage()).InnerText;
                         }
                         sIssueGuid = fsiFiles[i].Name.Replace(".xml", "");
-                        if (xmlDoc.DocumentElement.SelectSingleNode("ISSUE[@GUID='" + sIssueGuid + "']") != null)
+                        sSymptom = System.Security.SecurityElement.Escape(sSymptom);
+                        if (xmlDoc != null && xmlDoc.DocumentElement.SelectSingleNode("ISSUE[@GUID='" + sIssueGuid + "']") != null)
                         {
                             detectedElement += "<attribute name='" + sIssueGuid + "' value='" + sSymptom + "'/>\n";
                         }
@@ -268,7 +269,7 @@ namespace IXVEVO.ActiveSupportLibrary
                     string serialNumber = hpsInfo.SerialNumber;
                     if (serialNumber.Length > 4)
                     {
-                        serialNumber = serialNumber.Substring(3, 5);
+                        serialNumber = serialNumber.Substring(3, Math.Min(5, serialNumber.Length - 3));
                     }
                     SBceeContent.Append("<element name='Product' type='Description' sequence-id='1'>");
                     SBceeContent.Append("<attribute name='SerialNumber' value='" + serialNumber + "'/>");

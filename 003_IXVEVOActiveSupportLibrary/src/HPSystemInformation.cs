@@ -83,9 +83,11 @@ namespace IXVEVO.ActiveSupportLibrary
 
         private string getServiceID()
         {
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + this.hcSetings.set64BitPath() + @"Velvito-Calmelix\HPActiveSupport\HPSI");
-            object obj2 = key.GetValue("ServiceID");
-            return (string) obj2;
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + this.hcSetings.set64BitPath() + @"Velvito-Calmelix\HPActiveSupport\HPSI"))
+            {
+                object obj2 = key?.GetValue("ServiceID");
+                return (string) obj2;
+            }
         }
 
         public static bool IsNumeric(object num)
@@ -155,7 +157,7 @@ namespace IXVEVO.ActiveSupportLibrary
                 if (node2 != null)
                 {
                     string str = node2.InnerText;
-                    if (str.Contains("("))
+                    if (str.Contains("(") && str.IndexOf(")", 0) > str.IndexOf("(", 0))
                     {
                         int num = str.IndexOf("(", 0) + 1;
                         base.ProductNumber = str.Substring(num, str.IndexOf(")", 0) - num);

@@ -19,6 +19,7 @@ namespace IXVEVO.ActiveSupportLibrary
             // Obtain reference to registry key containing the application path
             RegistryKey rkPowerChecker = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport\HPHC");
             object objHpacPath = rkPowerChecker.GetValue("Path");
+            rkPowerChecker.Close();
             return (string)objHpacPath;
         }
 
@@ -43,6 +44,7 @@ namespace IXVEVO.ActiveSupportLibrary
         {
             RegistryKey rkPowerChecker = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport\Logs");
             object objHpacPath = rkPowerChecker.GetValue("Path");
+            rkPowerChecker.Close();
             return (string)objHpacPath;
         }
 
@@ -55,6 +57,7 @@ namespace IXVEVO.ActiveSupportLibrary
             // Obtain reference to registry key containing Active Check path
             RegistryKey rkPowerChecker = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\CPSS\ActiveCheck");
             object objHpacPath = rkPowerChecker.GetValue("Path");
+            rkPowerChecker.Close();
             return (string)objHpacPath;
         }
 
@@ -88,6 +91,7 @@ namespace IXVEVO.ActiveSupportLibrary
             // Obtain reference to registry key containing the application version
             RegistryKey rkPowerChecker = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport");
             object objHpacVersion = rkPowerChecker.GetValue("Version");
+            rkPowerChecker.Close();
             return (string)objHpacVersion;
         }
 
@@ -134,6 +138,7 @@ namespace IXVEVO.ActiveSupportLibrary
             // Obtain reference to registry key containing Asset Agent path
             RegistryKey rkAssetAgent = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\CPSS\HPAsset");
             object objAgentPath = rkAssetAgent.GetValue("Path");
+            rkAssetAgent.Close();
             return (string)objAgentPath;
         }
 
@@ -145,6 +150,7 @@ namespace IXVEVO.ActiveSupportLibrary
         {
             RegistryKey rkSysInfo = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport\HPSI");
             object objAgentPath = rkSysInfo.GetValue("Path");
+            rkSysInfo.Close();
             return (string)objAgentPath;
         }
 
@@ -163,7 +169,8 @@ namespace IXVEVO.ActiveSupportLibrary
             if (rkActiveCheck != null)
             {
                 // Obtain reference to registry key used to determine scan status.
-                strTimestamp = (String)rkActiveCheck.GetValue("timestamp");
+                strTimestamp = (String)rkActiveCheck.GetValue("timestamp", "");
+                rkActiveCheck.Close();
                 if ((strTimestamp.Length > 0) && ActiveCheckSemaphor()) 
                     return true;
             }
@@ -276,7 +283,8 @@ namespace IXVEVO.ActiveSupportLibrary
             if (rkAssetAgent != null)
             {
                 // Obtain reference to registry key used to determine scan status.
-                strTimestamp = (String)rkAssetAgent.GetValue("timestamp");
+                strTimestamp = (String)rkAssetAgent.GetValue("timestamp", "");
+                rkAssetAgent.Close();
                 if ((strTimestamp.Length > 0) && AssetAgentSemaphor())
                     return true;
             }

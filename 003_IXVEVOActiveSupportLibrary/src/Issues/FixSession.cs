@@ -182,11 +182,13 @@ namespace IXVEVO.ActiveSupportLibrary.Issues
 
                     foreach (XmlNode wNode in xReturnDoc.DocumentElement.SelectSingleNode("Issues").ChildNodes) 
                     {
+                        issuesResumed[i] = new FixableIssues();
                         issuesResumed[i].IssueID = wNode.SelectSingleNode("IssueID").InnerText;
-                        FixableIssues.IssueType itype = (FixableIssues.IssueType)wNode.SelectSingleNode("Type").InnerText.GetTypeCode();
+                        FixableIssues.IssueType itype = (FixableIssues.IssueType)Enum.Parse(typeof(FixableIssues.IssueType), wNode.SelectSingleNode("Type").InnerText);
                         issuesResumed[i].Type = itype;
-                        FixableIssues.IssueResult iresult = (FixableIssues.IssueResult)wNode.SelectSingleNode("Result").InnerText.GetTypeCode();
+                        FixableIssues.IssueResult iresult = (FixableIssues.IssueResult)Enum.Parse(typeof(FixableIssues.IssueResult), wNode.SelectSingleNode("Result").InnerText);
                         issuesResumed[i].Result = iresult;
+                        issuesResumed[i].RebootRequired = bool.Parse(wNode.SelectSingleNode("RebootStatus").InnerText);
                         i++;
                     }
                     _IssuesDetected = issuesResumed;

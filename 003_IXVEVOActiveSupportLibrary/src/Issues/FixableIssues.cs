@@ -267,12 +267,14 @@ namespace IXVEVO.ActiveSupportLibrary.Issues
                                                 typeof(iActiveSupportLibrary),
                                                 "ipc://HPASLService/ActiveSupportLibrary");
                 ossl.writeSerializedFile(strPathFile);
-                ChannelServices.UnregisterChannel(oCh);
+                if (oCh != null)
+                    ChannelServices.UnregisterChannel(oCh);
             }
             catch (Exception)
             {
                 if (oCh != null)
                     ChannelServices.UnregisterChannel(oCh);
+                throw;
             }
         }
     }

@@ -203,16 +203,17 @@ namespace IXVEVO.ActiveSupportLibrary.Issues
                     if (string.IsNullOrEmpty(ActionSoftPaq)) { ActionSoftPaq = "n/a"; }
 
                     //get the action element node from session snapshot by searching for the guid
-                    XmlNode actionElementNode = xdocSess.DocumentElement.SelectSingleNode("element/attribute[@value='" + ActionGuid + "']");                    
+                    XmlNode actionElementNode = xdocSess.DocumentElement.SelectSingleNode("element[@name='Action']/attribute[@name='GUID'][@value='" + ActionGuid + "']");                    
                     bool bAddingReboot = false;
+                    int iActionSequence = iSequence;
                     //if to see if we're adding a new action, or adding reboot info
                     if (actionElementNode != null)
                     {
-                        iSequence = Convert.ToInt32(actionElementNode.ParentNode.Attributes["sequence-id"].Value);
+                        iActionSequence = Convert.ToInt32(actionElementNode.ParentNode.Attributes["sequence-id"].Value);
                         bAddingReboot = true;
                     }           
                     StringBuilder sbActionInfo = new StringBuilder();
-                    sbActionInfo.Append("<element name='Action' type='Description' sequence-id='" + iSequence.ToString() + "'>");
+                    sbActionInfo.Append("<element name='Action' type='Description' sequence-id='" + iActionSequence.ToString() + "'>");
                     sbActionInfo.Append("<attribute name='GUID' value='" + ActionGuid + "' />");
                     sbActionInfo.Append("<attribute name='Name' value='" + ActionName + "' />");
                     sbActionInfo.Append("<attribute name='Type' value='" + ((int)ActionType).GetHashCode().ToString() + "' />");
@@ -231,7 +232,10 @@ namespace IXVEVO.ActiveSupportLibrary.Issues
                         xdocSess.DocumentElement.RemoveChild(actionElementNode.ParentNode);
                     }
                     xdocSess.DocumentElement.AppendChild(docFrag);
-                    iSequence++;
+                    if (!bAddingReboot)
+                    {
+                        iSequence++;
+                    }
                 }                
             }
             catch (Exception)
@@ -408,12 +412,12 @@ namespace IXVEVO.ActiveSupportLibrary.Issues
                     sbGetAssist.Append("<element name='GetAssist' type='Description' sequence-id='" + iSequence.ToString() + "'>");
                     sbGetAssist.Append("<attribute name='NewRequest' value='" + AssistNewRequest.ToString() + "' />");
                     sbGetAssist.Append("<attribute name='Information' value='" + AssistInformation.ToString() + "' />");
-                    sbGetAssist.Append("<attribute name='Location' value='" + AssistLocation + "' />");
+                    sbGetAssist.Append("<attribute name='Location' value='" + System.Security.SecurityElement.Escape(AssistLocation) + "' />");
                     sbGetAssist.Append("<attribute name='Category' value='" + ((int)AssistCategory).GetHashCode().ToString() + "' />");
                     sbGetAssist.Append("<attribute name='TimeFrame' value='" + ((int)AssistTimeFrame).GetHashCode().ToString() + "' />");
-                    sbGetAssist.Append("<attribute name='Problem' value='" + AssistProblemText + "' />");
+                    sbGetAssist.Append("<attribute name='Problem' value='" + System.Security.SecurityElement.Escape(AssistProblemText) + "' />");
                     sbGetAssist.Append("<attribute name='Analysis' value='" + AssistAnalysis.ToString() + "' />");
-                    sbGetAssist.Append("<attribute name='Contact' value='" + AssistContact + "' />");
+                    sbGetAssist.Append("<attribute name='Contact' value='" + System.Security.SecurityElement.Escape(AssistContact) + "' />");
                     sbGetAssist.Append("<attribute name='Survey' value='" + AssistSurvey.ToString() + "' />");
                     sbGetAssist.Append("<attribute name='SurveyID' value='" + AssistSurveyID + "' />");
                     sbGetAssist.Append("<attribute name='Duration' value='" + AssistDuration + "' />");
@@ -486,6 +490,11 @@ namespace IXVEVO.ActiveSupportLibrary.Issues
                 }
                 catch (Exception)
                 {                
+                    // the Product element is still to be opened when the system information failed first
+                    if (sb.ToString().IndexOf("<element name='Product'") < 0)
+                    {
+                        sb.Append("<element name='Product' type='Description' sequence-id='1'>");
+                    }
                 }
             }
             finally

@@ -99,12 +99,12 @@ namespace IXVEVO.ActiveSupportLibrary.Issues
                         strDisplay.AppendLine("<QA>True</QA>");
                         strDisplay.AppendLine("<URLRESULT />");
                         strDisplay.AppendLine("<FREEINFO>");
-                        strDisplay.AppendLine("<TITLE>" + hpuRes[i].Symptom + "</TITLE>");
-                        strDisplay.AppendLine("<CATEGORY>" + hpuRes[i].HealthCheckCategory + "</CATEGORY>");
+                        strDisplay.AppendLine("<TITLE>" + System.Security.SecurityElement.Escape(hpuRes[i].Symptom) + "</TITLE>");
+                        strDisplay.AppendLine("<CATEGORY>" + System.Security.SecurityElement.Escape(hpuRes[i].HealthCheckCategory) + "</CATEGORY>");
                         strDisplay.AppendLine("<PERSISTANT value='' timestamp='' />");
-                        strDisplay.AppendLine("<ADVICE>" + hpuRes[i].AdditionalInfo + "</ADVICE>");
-                        strDisplay.AppendLine("<SYMPTOM>" + hpuRes[i].Symptom + "</SYMPTOM>");
-                        strDisplay.AppendLine("<SEVERITY>" + hpuRes[i].Severity + "</SEVERITY>");
+                        strDisplay.AppendLine("<ADVICE>" + System.Security.SecurityElement.Escape(hpuRes[i].AdditionalInfo) + "</ADVICE>");
+                        strDisplay.AppendLine("<SYMPTOM>" + System.Security.SecurityElement.Escape(hpuRes[i].Symptom) + "</SYMPTOM>");
+                        strDisplay.AppendLine("<SEVERITY>" + System.Security.SecurityElement.Escape(hpuRes[i].Severity) + "</SEVERITY>");
                         strDisplay.AppendLine("</FREEINFO>");
                         strDisplay.AppendLine("</ISSUE>");
                         strHPUuid[j] = hpuRes[i].Guid;
@@ -115,12 +115,14 @@ namespace IXVEVO.ActiveSupportLibrary.Issues
 
                 iActiveSupportLibrary ASlManager = (iActiveSupportLibrary)Activator.GetObject(typeof(iActiveSupportLibrary), "ipc://HPASLService/ActiveSupportLibrary");
                 ASlManager.saveHPUPackageResults(strDisplay);
-                ChannelServices.UnregisterChannel(eeChan);
+                if (eeChan != null)
+                    ChannelServices.UnregisterChannel(eeChan);
             }
             catch
             {
                 if (eeChan != null)
                     ChannelServices.UnregisterChannel(eeChan);
+                throw;
             }
         } // EndaddHPUPackageResults
 

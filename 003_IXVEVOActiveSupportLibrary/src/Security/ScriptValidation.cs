@@ -100,6 +100,7 @@ namespace IXVEVO.ActiveSupportLibrary.Security
                 process.WaitForExit();
 
                 int intReturnCode = process.ExitCode;
+                process.Close();
 
                 if (intReturnCode == 0)
                 {

@@ -19,12 +19,14 @@ namespace IXVEVO.ActiveSupportLibrary.Warranty
             {
                 iActiveSupportLibrary ASlManager = (iActiveSupportLibrary)Activator.GetObject(typeof(iActiveSupportLibrary), "ipc://HPASLService/ActiveSupportLibrary");
                 ASlManager.saveWarrantyDate(strVal, strFiles);
-                ChannelServices.UnregisterChannel(eeChan);
+                if (eeChan != null)
+                    ChannelServices.UnregisterChannel(eeChan);
             }
             catch
             {
                 if (eeChan != null)
                     ChannelServices.UnregisterChannel(eeChan);
+                throw;
             }
         }//EndsaveWarrantyDate
 
@@ -40,12 +42,14 @@ namespace IXVEVO.ActiveSupportLibrary.Warranty
             {
                 iActiveSupportLibrary ASlManager = (iActiveSupportLibrary)Activator.GetObject(typeof(iActiveSupportLibrary), "ipc://HPASLService/ActiveSupportLibrary");
                 ASlManager.saveWarrantyKey(strKey, strValue);
-                ChannelServices.UnregisterChannel(eeChan);
+                if (eeChan != null)
+                    ChannelServices.UnregisterChannel(eeChan);
             }
             catch
             {
                 if (eeChan != null)
                     ChannelServices.UnregisterChannel(eeChan);
+                throw;
             }
         } //EndsaveWarrantyKey
 
