@@ -24,9 +24,13 @@ namespace Example
             HPSASession session = new HPSASession(HPSASession.LaunchPoint.StartMenu);
             session.AnalysisType = HPSASession.AnalysisTypeEnum.Manual;
             session.AddAnalysisInfo();
-            new GARRIRAReporting().SaveSessionInfo(new ActionItemBase { Guid = results[0].Guid, Symptom = results[0].Symptom, Result = IssueResult.SuccessNoReboot }, false, session);
+            // a health check without issues records the analysis alone
+            if (results.Length > 0)
+            {
+                new GARRIRAReporting().SaveSessionInfo(new ActionItemBase { Guid = results[0].Guid, Symptom = results[0].Symptom, Result = IssueResult.SuccessNoReboot }, false, session);
+            }
             session.CloseSaveSession();
-            Console.WriteLine("HPSA session recorded: 1 analysis, 1 action (" + results[0].Guid + "), handed to the uploader");
+            Console.WriteLine("HPSA session recorded: 1 analysis, " + (results.Length > 0 ? "1 action (" + results[0].Guid + ")" : "no action") + ", handed to the uploader");
         }
     }
 }
