@@ -62,7 +62,7 @@ namespace IXVEVO.SupportFramework.Tests
         public void SessionWithActionsAnalysisAndAssistIsSentOnceWhenClosed()
         {
             HPSASession session = new HPSASession(HPSASession.LaunchPoint.StartMenu);
-            facade.SaveSessionInfo(new ActionItemBase { Guid = "{A1}", Symptom = "BIOS update", ActionType = ActionTypeEnum.Update, SPName = "sp1001", SPExitCode = "0", Result = IssueResult.SuccessNoReboot }, false, session);
+            facade.SaveSessionInfo(new ActionItemBase { Guid = "{A1}", Symptom = "BIOS & ME's update", ActionType = ActionTypeEnum.Update, SPName = "sp1001", SPExitCode = "0", Result = IssueResult.SuccessNoReboot }, false, session);
             facade.SaveSessionInfo(new DeviceActionItem { Guid = "{A2}", Symptom = "Printer <driver>", ActionType = ActionTypeEnum.Bundle, SoftwareId = "SW-22", Result = IssueResult.Ignored_UserChoice }, false, session);
             session.UpdateActionStatus("{A1}", IssueResult.SuccessReboot);
             session.AnalysisType = HPSASession.AnalysisTypeEnum.Manual;
@@ -79,6 +79,7 @@ namespace IXVEVO.SupportFramework.Tests
             string payload = Assert.Single(ReportingEnvironment.Uploaded());
             Assert.Contains("<session-tracking-info", payload);
             Assert.Contains("name=\"GUID\" value=\"{A1}\"", payload);
+            Assert.Contains("name=\"Name\" value=\"BIOS &amp; ME's update\"", payload);
             Assert.Contains("name=\"Result\" value=\"2\"", payload);
             Assert.Contains("name=\"SoftPAQ\" value=\"SW-22\"", payload);
             Assert.Contains("name=\"Name\" value=\"Printer &lt;driver&gt;\"", payload);
@@ -99,6 +100,11 @@ namespace IXVEVO.SupportFramework.Tests
 
             facade.SaveSessionInfo(new ActionItemBase { Guid = "{L2}", Symptom = "Audio driver", SPName = "sp77" }, false, session);
             Assert.True(session.ContainsActionElement);
+
+            // the open session reopened takes actions too
+            HPSASession reopened = new HPSASession(true);
+            facade.SaveSessionInfo(new ActionItemBase { Guid = "{L3}", Symptom = "Video driver", SPName = "sp78" }, false, reopened);
+            Assert.True(reopened.ContainsActionElement);
         }
 
         [Fact]

@@ -155,6 +155,27 @@ namespace IXVEVO.SupportFramework.Tests
 
             Assert.Contains(MellaDorEvents(), entry => entry.Message.Contains("the scan stopped") && entry.EventID == 2000);
             Assert.Contains("ReportingTests.ExceptionIsLoggedAndReported", Assert.Single(ReportingEnvironment.Uploaded()));
+
+            // a message of the caller's, on an exception that was never thrown, after another application's report
+            typeof(GARRIRAException).Assembly.GetType("IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting.FaultingModule")
+                .GetField("ApplicationName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, "Other.exe");
+            Exception unthrown = new InvalidOperationException("never thrown");
+
+            new GARRIRAException(GARRIRAException.SeverityLevel.Important, GARRIRAException.ExceptionType.Error, unthrown, "while reading the disk");
+
+            string application = System.Reflection.Assembly.GetEntryAssembly() == null ? "NOTFOUND" : System.Reflection.Assembly.GetEntryAssembly().ManifestModule.Name;
+            Assert.Contains(MellaDorEvents(), entry => entry.Message.Contains("Message: while reading the disk") &&
+                entry.Message.StartsWith("IXVEVO Error ID: " + System.Runtime.InteropServices.Marshal.GetHRForException(unthrown) + application));
+        }
+
+        [Fact]
+        public void LocaleNamesMapWhateverTheirCase()
+        {
+            System.Reflection.MethodInfo localeName = typeof(Reporting).Assembly.GetType("IXVEVO.SupportFramework.GARRIRAReporting.csSettings").GetMethod("getLocaleName");
+
+            Assert.Equal("pt-BR", localeName.Invoke(null, new object[] { "pt-BR" }));
+            Assert.Equal("zh-TW", localeName.Invoke(null, new object[] { "zh-TW" }));
+            Assert.Equal("pt-PT", localeName.Invoke(null, new object[] { "pt-pt" }));
         }
 
         [Fact]

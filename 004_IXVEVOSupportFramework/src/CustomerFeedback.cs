@@ -172,7 +172,7 @@ namespace IXVEVO.SupportFramework
 				Arguments = arguments
 			};
 
-			Process.Start(startInfo);
+			Process.Start(startInfo)?.Dispose();
 		}
 
 		/// <summary>

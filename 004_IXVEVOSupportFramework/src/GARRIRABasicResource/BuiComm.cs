@@ -106,6 +106,10 @@ namespace IXVEVO.SupportFramework.GARRIRABasicResource
                     System.Threading.Thread.Sleep(1000);
                 }
             }
+            if (!success)
+            {
+                throw new TimeoutException("The UI did not accept the subscription.");
+            }
         }
 
 
@@ -460,6 +464,8 @@ namespace IXVEVO.SupportFramework.GARRIRABasicResource
                 String resourceFolder = tempPath + "\\HPSADiags\\";
                 System.IO.Directory.CreateDirectory(resourceFolder);
 
+                // built anew on every start
+                configDoc.RemoveAll();
                 XmlNode declarationNode = configDoc.CreateXmlDeclaration("1.0", "UTF-8", null);
                 configDoc.AppendChild(declarationNode);
                 XmlNode hpbuiTestNode = configDoc.CreateElement("hpbuiTest");
@@ -511,6 +517,7 @@ namespace IXVEVO.SupportFramework.GARRIRABasicResource
             {
                 lw.addEntry(e.Message);
                 lw.addEntry("Error encountered while initializing XML.");
+                throw;
             }
             lw.addEntry("Exit setupXml.");
         }

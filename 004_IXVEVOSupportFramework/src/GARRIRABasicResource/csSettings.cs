@@ -14,10 +14,12 @@ namespace IXVEVO.SupportFramework.GARRIRABasicResource
             try
             {
                 String wowPath = "";
-                if (Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\Velvito-Calmelix\\HPActiveSupport") != null &&
-                    Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\Velvito-Calmelix\\HPActiveSupport").GetValue("Version", null) != null)
+                using (RegistryKey wowKey = Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\Velvito-Calmelix\\HPActiveSupport"))
                 {
-                    wowPath = "Wow6432Node\\";
+                    if (wowKey != null && wowKey.GetValue("Version", null) != null)
+                    {
+                        wowPath = "Wow6432Node\\";
+                    }
                 }
                 return wowPath;
             }
@@ -40,7 +42,10 @@ namespace IXVEVO.SupportFramework.GARRIRABasicResource
         {
             try
             {
-                return (String)Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "Velvito-Calmelix\\HPActiveSupport\\HPHC").GetValue("test_lang", "False");
+                using (RegistryKey hphcKey = Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "Velvito-Calmelix\\HPActiveSupport\\HPHC"))
+                {
+                    return (String)hphcKey.GetValue("test_lang", "False");
+                }
             }
             catch
             {
@@ -146,7 +151,11 @@ namespace IXVEVO.SupportFramework.GARRIRABasicResource
         {
             try
             {
-                return (String)Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "Velvito-Calmelix\\HPActiveSupport\\GARRIRA\\Diags").GetValue("GARRIRAPath");
+                using (RegistryKey diagsKey = Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "Velvito-Calmelix\\HPActiveSupport\\GARRIRA\\Diags"))
+                {
+                    // a key without the value takes the default path of the catch too
+                    return (String)diagsKey.GetValue("GARRIRAPath") ?? throw new InvalidOperationException("no GARRIRAPath");
+                }
             }
             catch
             {

@@ -38,25 +38,11 @@ namespace IXVEVO.SupportFramework.GARRIRABasicResource
 
         private Boolean isLoggingEnabled()
         {
-            RegistryKey loggingReg;
-
-            // 64-bit system?
-            if ((loggingReg = Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\Velvito-Calmelix\\HPSADiags")) != null)
+            RegistryKey loggingReg = null;
+            try
             {
-                // accessing value
-                if (loggingReg.GetValue("EnableLogging") != null)
-                {
-                    // checking value
-                    if ((String)loggingReg.GetValue("EnableLogging") == "1")
-                    {
-                        return true;
-                    }
-                }
-            }
-            else
-            {
-                loggingReg = Registry.LocalMachine.OpenSubKey("Software\\Velvito-Calmelix\\HPSADiags");
-                if (loggingReg != null)
+                // 64-bit system?
+                if ((loggingReg = Registry.LocalMachine.OpenSubKey("Software\\Wow6432Node\\Velvito-Calmelix\\HPSADiags")) != null)
                 {
                     // accessing value
                     if (loggingReg.GetValue("EnableLogging") != null)
@@ -68,8 +54,31 @@ namespace IXVEVO.SupportFramework.GARRIRABasicResource
                         }
                     }
                 }
+                else
+                {
+                    loggingReg = Registry.LocalMachine.OpenSubKey("Software\\Velvito-Calmelix\\HPSADiags");
+                    if (loggingReg != null)
+                    {
+                        // accessing value
+                        if (loggingReg.GetValue("EnableLogging") != null)
+                        {
+                            // checking value
+                            if ((String)loggingReg.GetValue("EnableLogging") == "1")
+                            {
+                                return true;
+                            }
+                        }
+                    }
+                }
+                return false;
             }
-            return false;
+            finally
+            {
+                if (loggingReg != null)
+                {
+                    loggingReg.Close();
+                }
+            }
         }
     }
 }

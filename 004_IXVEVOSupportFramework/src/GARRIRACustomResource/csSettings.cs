@@ -79,6 +79,7 @@ namespace IXVEVO.SupportFramework.GARRIRACustomResource
             {
                 RegistryKey _regXPath = Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Diags");
                 string _appPath = (string)_regXPath.GetValue("GARRIRAPath");
+                _regXPath.Close();
                 return _appPath;
             }
             catch
@@ -255,7 +256,10 @@ namespace IXVEVO.SupportFramework.GARRIRACustomResource
         {
             try
             {
-                return (string)Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "MellaDor\\HPActiveSupport\\HPHC").GetValue("test_lang", "False");
+                using (RegistryKey hphcKey = Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "MellaDor\\HPActiveSupport\\HPHC"))
+                {
+                    return (string)hphcKey.GetValue("test_lang", "False");
+                }
             }
             catch
             {

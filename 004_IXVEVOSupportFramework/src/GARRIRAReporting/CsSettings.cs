@@ -178,8 +178,10 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         {
             try
             {
-                RegistryKey regKey = Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Diags");
-                return (string)regKey.GetValue("GARRIRAPath");
+                using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey("Software\\" + set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Diags"))
+                {
+                    return (string)regKey.GetValue("GARRIRAPath");
+                }
             }
             catch
             {
@@ -627,6 +629,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                 if (regKey != null)
                 {
                     string cipValue = (string)regKey.GetValue("CIPOptin", "");
+                    regKey.Close();
                     if (!string.IsNullOrEmpty(cipValue.Trim()))
                     {
                         return cipValue;
@@ -1051,6 +1054,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             //check to see if the locale is null
             if (strName != "")
             {
+                strName = strName.ToLower();
                 //usually the Localename will be sent as 5 digit locale like (en-US), but in some cases 
                 //the portal might send the 6 digit local like (en-USS). Code looks at the first two 
                 //variables to identify the country extension. If the language value is null then 

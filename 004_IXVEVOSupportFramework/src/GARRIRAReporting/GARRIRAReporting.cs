@@ -28,14 +28,16 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         {
             get
             {
-                RegistryKey newKey = Registry.LocalMachine.OpenSubKey(@"Software\" + SharedCommon.Set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA");
-                if (newKey != null)
+                using (RegistryKey newKey = Registry.LocalMachine.OpenSubKey(@"Software\" + SharedCommon.Set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA"))
                 {
-                    return (string) newKey.GetValue("CIPOptin", "");
-                }
-                else
-                {
-                    return "";
+                    if (newKey != null)
+                    {
+                        return (string) newKey.GetValue("CIPOptin", "");
+                    }
+                    else
+                    {
+                        return "";
+                    }
                 }
             }
             set
@@ -56,7 +58,8 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             try
             {
                 SFSession.ActionGuid = activeCheckResult.Guid;
-                SFSession.ActionName = activeCheckResult.Symptom;
+                // the session writes the name into its XML as it is
+                SFSession.ActionName = System.Web.HttpUtility.HtmlEncode(activeCheckResult.Symptom);
                 SFSession.ActionResult = activeCheckResult.Result;
                 SFSession.ActionSoftPaq = activeCheckResult.SPName;
                 SFSession.ActionType = activeCheckResult.ActionType;

@@ -19,7 +19,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         private System.Xml.XmlDocument xdocSess;
         private int iSequence;
         string sPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Velvito-Calmelix\\IXVEVO Support Framework\\Logs\\Temp\\HPSA\\");
-        string sPathPending = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "\\MellaDor\\IXVEVO Support Framework\\");
+        string sPathPending = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "MellaDor\\IXVEVO Support Framework\\");
         public static int HPSALaunchPoint;
         public DateTime HPSAStartTime;
 
@@ -247,6 +247,11 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         /// <param name="ReopenTempSession">The flag to determine reopening the session .</param>
         public HPSASession(bool ReopenTempSession)
         {
+            iSequence = 2;
+            xdocSess = new System.Xml.XmlDocument();
+            System.Xml.XmlDocumentFragment xdocTemp = xdocSess.CreateDocumentFragment();
+            xdocTemp.InnerXml = "<Root />";
+            xdocSess.AppendChild(xdocTemp);
             if (!isReportingSessionOpen())
             {
                 HPSAStartTime = DateTime.Now;
@@ -300,12 +305,13 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
                 XmlNode oNode = xdocSess.DocumentElement.SelectSingleNode("element/attribute[@value='" + ActionGuid + "']");
 
                 bool existed = false;
+                int actionSequence = iSequence;
                 if (oNode != null)
                 {
                     try
                     {
                         if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Exist in cached xml", DebugLog.IndentType.Indent);                       
-                        iSequence = Convert.ToInt32(oNode.ParentNode.Attributes["sequence-id"].Value);
+                        actionSequence = Convert.ToInt32(oNode.ParentNode.Attributes["sequence-id"].Value);
                         existed = true;
                     }
                     catch
@@ -339,7 +345,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
 
                 if (DebugLog.IsDebug) DebugLog.LogDebugMessage("Start add action property in to xml file.", DebugLog.IndentType.Indent);               
                 StringBuilder sb = new StringBuilder();
-                sb.Append("<element name='Action' type='Description' sequence-id='5'>");
+                sb.Append("<element name='Action' type='Description' sequence-id='" + actionSequence.ToString() + "'>");
                 sb.Append("<attribute name='GUID' value='" + ActionGuid + "' />");
                 sb.Append("<attribute name='Name' value='" + ActionName + "' />");
                 sb.Append("<attribute name='Type' value='" + ((int)ActionType).ToString() + "' />");

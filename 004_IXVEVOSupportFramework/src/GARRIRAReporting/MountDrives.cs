@@ -79,6 +79,11 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             }
             finally
             {
+                // closed before the unmount, also when the write failed
+                if (fileout != null)
+                {
+                    fileout.Close();
+                }
                 if (filesOpenedByMounting == true)
                 {
                     UnmountRecoveryVolume(MOUNTPOINT);

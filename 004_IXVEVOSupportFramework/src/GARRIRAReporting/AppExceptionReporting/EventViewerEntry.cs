@@ -96,6 +96,8 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
             StringBuilder MessageBuilder = new StringBuilder();
             if (string.IsNullOrEmpty(Message))
                 MessageBuilder.AppendLine("Message: " + HPException.Message);
+            else
+                MessageBuilder.AppendLine("Message: " + Message);
 
             if (!string.IsNullOrEmpty(HPException.StackTrace))
                 MessageBuilder.AppendLine("StackTrace:" + HPException.StackTrace); 
@@ -146,7 +148,6 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
             
                 LastHRESULT = Marshal.GetHRForException(HPException);
             
-            ErrorID = LastHRESULT.ToString() + FaultingModule.ApplicationName + ExceptionClass;
             ModuleClass = ExceptionClass;
             HRESULT = LastHRESULT.ToString();
         }
@@ -204,6 +205,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
                 FaultingModule.ApplicationPath = "NOTFOUND";
 
             }
+            ErrorID = HRESULT + FaultingModule.ApplicationName + ModuleClass;
 
             if (Configuration.StandardLoggingVerbosity == LoggingConfig.ErrorReportingVerbosity.Full)
             {
@@ -211,7 +213,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
                 FaultingModule.ApplicationStackTrace = HPException.StackTrace;
                 FaultingModule.HRESULT = HRESULT;
                 FaultingModule.AppErrorMessage = Message;
-                if (!string.IsNullOrEmpty(HPException.TargetSite.Name))
+                if (HPException.TargetSite != null && !string.IsNullOrEmpty(HPException.TargetSite.Name))
                     FaultingModule.ApplicationTargetSite = HPException.TargetSite.ToString();
                 else
                     FaultingModule.ApplicationTargetSite = "NOTFOUND";
@@ -223,7 +225,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
                 FaultingModule.ApplicationStackTrace = HPException.StackTrace;
                 FaultingModule.HRESULT = HRESULT;
                 FaultingModule.AppErrorMessage = Message;
-                if (!string.IsNullOrEmpty(HPException.TargetSite.Name))
+                if (HPException.TargetSite != null && !string.IsNullOrEmpty(HPException.TargetSite.Name))
                     FaultingModule.ApplicationTargetSite = HPException.TargetSite.ToString();
                 else
                     FaultingModule.ApplicationTargetSite = "NOTFOUND";
@@ -235,7 +237,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
                 FaultingModule.ApplicationStackTrace = HPException.StackTrace;
                 FaultingModule.HRESULT = HRESULT;
                 FaultingModule.AppErrorMessage = Message;
-                if (!string.IsNullOrEmpty(HPException.TargetSite.Name))
+                if (HPException.TargetSite != null && !string.IsNullOrEmpty(HPException.TargetSite.Name))
                     FaultingModule.ApplicationTargetSite = HPException.TargetSite.ToString();
                 else
                     FaultingModule.ApplicationTargetSite = "NOTFOUND";
@@ -262,7 +264,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
               LogDetailedBuilder.AppendLine("Ram Utilization: " + FaultingMachine.RamUtilization);
               LogDetailedBuilder.AppendLine("TargetSite: " + FaultingModule.ApplicationTargetSite);
             EventLogEntryType type1 = (EventLogEntryType)Enum.Parse(typeof(EventLogEntryType), ExceptionType.ToString(),true); 
-            GARRIRAEvent.WriteEntry(LogDetailedBuilder.ToString(), EventLogEntryType.Error, EventID, Category, ByteData);
+            GARRIRAEvent.WriteEntry(LogDetailedBuilder.ToString(), type1, EventID, Category, ByteData);
         }
 
         /// <summary>

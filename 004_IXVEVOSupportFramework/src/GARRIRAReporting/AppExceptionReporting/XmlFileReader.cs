@@ -93,7 +93,7 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
                            new XElement("AppName", FaultingModule.ApplicationName + "." + FaultingModule.ApplicationClass),
                            new XElement("AppVersion", FaultingModule.ApplicationVersion),
                            new XElement("Hresult", FaultingModule.HRESULT),
-                           new XElement("LogDate", dt.ToString()),
+                           new XElement("LogDate", dt.ToString(enUS)),
                            new XElement("TotalRam", FaultingMachine.TotalRam),
                            new XElement("RamUtilization", FaultingMachine.RamUtilization),
                             new XElement("StackTrace", FaultingModule.ApplicationStackTrace),
