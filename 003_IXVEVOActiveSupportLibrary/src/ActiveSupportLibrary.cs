@@ -319,6 +319,7 @@ namespace IXVEVO.ActiveSupportLibrary
         /// </summary>
         public void stopHCScan()
         {
+            IpcChannel clientChannel = getASlChannel("HPAslClientHCStop");
             try
             {
                 iActiveSupportLibrary hcObject = (iActiveSupportLibrary)Activator.GetObject(
@@ -327,6 +328,10 @@ namespace IXVEVO.ActiveSupportLibrary
                 hcObject.stopHCScan();
             }
             catch { }
+            if (clientChannel != null)
+            {
+                ChannelServices.UnregisterChannel(clientChannel);
+            }
         }
 
         /// <summary>
