@@ -173,16 +173,16 @@ namespace IXVEVO.SupportFramework.Common
 
                     byte[] smbios = (byte[])rkey.GetValue("SMBiosData");
                     rkey.Close();
-                    string smbios1 = Encoding.Default.GetString(smbios);
+                    string smbiosText = Encoding.Default.GetString(smbios);
 
                     // read feature byte
-                    int FByteStart = smbios1.IndexOf("FBYTE#");
+                    int FByteStart = smbiosText.IndexOf("FBYTE#");
                     if (FByteStart < 0)
                         return null;
 
                     //set index, move forward to beginning of number
                     FByteStart += 6;
-                    int FByteEnd = smbios1.IndexOf('.', FByteStart);
+                    int FByteEnd = smbiosText.IndexOf('.', FByteStart);
                     if (FByteEnd < 0)
                         return null;
 
@@ -192,7 +192,7 @@ namespace IXVEVO.SupportFramework.Common
                     int length = FByteEnd - FByteStart + 1;
                     if ((length < 2) || (length > 250))
                         return null;
-                    return smbios1.Substring(FByteStart, length).Replace("\0", "").Replace(" ","");
+                    return smbiosText.Substring(FByteStart, length).Replace("\0", "").Replace(" ","");
                 }
                 catch
                 {

@@ -368,10 +368,10 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
                 RegistryKey cipOptinKey = Registry.LocalMachine.OpenSubKey(@"Software\" + (SharedCommon.Set64BitPath() + @"MellaDor\HPActiveSupport\GARRIRA"));
                 if (cipOptinKey != null)
                 {
-                    string isDwnldNotifyOn = (string)cipOptinKey.GetValue("CIPOptin", "");
+                    string cipOptin = (string)cipOptinKey.GetValue("CIPOptin", "");
     
-                    if (!string.IsNullOrEmpty(isDwnldNotifyOn.Trim()))
-                        optinStatus = isDwnldNotifyOn == "1";
+                    if (!string.IsNullOrEmpty(cipOptin.Trim()))
+                        optinStatus = cipOptin == "1";
                 }
                 return optinStatus;
             }
@@ -466,13 +466,13 @@ namespace IXVEVO.SupportFramework.Common.AppProperties
         {
             get
             {
-                string tmepPrograme = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-                if (tmepPrograme == "") //no such folder outside Windows: the %ProgramFiles% of the process names it
-                    tmepPrograme = Environment.GetEnvironmentVariable("ProgramFiles") ?? "";
+                string programFilesFolder = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
+                if (programFilesFolder == "") //no such folder outside Windows: the %ProgramFiles% of the process names it
+                    programFilesFolder = Environment.GetEnvironmentVariable("ProgramFiles") ?? "";
                 return SharedCommon.Is64BitSystem
                         //check if it already has (x86) at the end of path
-                        ? (tmepPrograme.EndsWith(@"(x86)") ? tmepPrograme : tmepPrograme + (SharedCommon.Is64BitProcess ? " (x86)" : ""))
-                        : tmepPrograme;
+                        ? (programFilesFolder.EndsWith(@"(x86)") ? programFilesFolder : programFilesFolder + (SharedCommon.Is64BitProcess ? " (x86)" : ""))
+                        : programFilesFolder;
             }
         }
 

@@ -1811,8 +1811,8 @@ namespace IXVEVO.SupportFramework.Common.Config
 						bool isTestMode = false;
 						try
 						{
-							string path2 = "Software\\" + SharedCommon.Set64BitPath() + @"Velvito-Calmelix\HPSATest";
-							using (RegistryKey testModeKey = Registry.LocalMachine.OpenSubKey(path2))
+							string testModeKeyPath = "Software\\" + SharedCommon.Set64BitPath() + @"Velvito-Calmelix\HPSATest";
+							using (RegistryKey testModeKey = Registry.LocalMachine.OpenSubKey(testModeKeyPath))
 							{
 								if (testModeKey != null)
 								{
@@ -1837,8 +1837,8 @@ namespace IXVEVO.SupportFramework.Common.Config
 						return false;
 					}
 
-					string _devicePath2 = "Software\\" + SharedCommon.Set64BitPath() + @"Velvito-Calmelix\HPActiveSupport\Devices\";
-					using (RegistryKey devicesKey = Registry.LocalMachine.OpenSubKey(_devicePath2 + serialNumber))
+					string devicesKeyPath = "Software\\" + SharedCommon.Set64BitPath() + @"Velvito-Calmelix\HPActiveSupport\Devices\";
+					using (RegistryKey devicesKey = Registry.LocalMachine.OpenSubKey(devicesKeyPath + serialNumber))
 					{
 						if (devicesKey != null)
 						{
