@@ -184,7 +184,6 @@ namespace IXVEVO.SupportFramework.UI.Controls
 
         private static void OnFailStepChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            _ = (int)e.NewValue;
         }
 
         private void SetStepsOpacity(int step)

@@ -220,11 +220,11 @@ namespace IXVEVO.SupportFramework.UI.ViewModel
                 throw new ArgumentException("EventHandlerType is null");
             }
 
-            Delegate botNetEventHandler = null;
+            Delegate eventHandler = null;
 
             if(eventIndex == 1)
             {
-                botNetEventHandler = Delegate.CreateDelegate(
+                eventHandler = Delegate.CreateDelegate(
                                 eventInfo.EventHandlerType,
                                 this,
                     typeof(EventHooker).GetMethod("OnEventRaised", BindingFlags.NonPublic | BindingFlags.Instance));
@@ -233,13 +233,13 @@ namespace IXVEVO.SupportFramework.UI.ViewModel
             if (eventIndex == 2)
             {
 
-                botNetEventHandler = Delegate.CreateDelegate(
+                eventHandler = Delegate.CreateDelegate(
                 eventInfo.EventHandlerType,
                 this,
     typeof(EventHooker).GetMethod("OnEvent2Raised", BindingFlags.NonPublic | BindingFlags.Instance));
             }
 
-            return botNetEventHandler;
+            return eventHandler;
         }
 
         /// <summary>

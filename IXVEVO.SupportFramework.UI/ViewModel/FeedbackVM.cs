@@ -113,9 +113,7 @@ namespace IXVEVO.SupportFramework.UI.ViewModel
         {
             string QSYesNo = SelectYes ? "1" : "2";
 
-            string queryString = string.Empty;
-
-            queryString = "&LP=&Hpsa=" + (HPSA9Common.IsHPx ? GetMyHPVersion() : HPSA9Common.HPSAVersion) + "&Pn=" +
+            string queryString = "&LP=&Hpsa=" + (HPSA9Common.IsHPx ? GetMyHPVersion() : HPSA9Common.HPSAVersion) + "&Pn=" +
             HPSA9Common.ProductNumber + "&Pl=" + HPSA9Common.ProductLineCode + "&MainR=" + QSYesNo + "&SubR=" +
             "&Context=" + (HPSA9Common.IsHPx ? "HPX_" : "") + WebUtility.UrlEncode(GetAppNameAndVersion()) + "&Comments=" +
             WebUtility.UrlEncode(UserComments);
@@ -128,13 +126,13 @@ namespace IXVEVO.SupportFramework.UI.ViewModel
             string query = "Select * from Win32_InstalledStoreProgram where ProgramId like '%myHP%'";
             try
             {
-                using (ManagementObjectSearcher infoCPU = new ManagementObjectSearcher(query))
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(query))
                 {
-                    using (ManagementObjectCollection infocCPU = infoCPU.Get())
+                    using (ManagementObjectCollection programs = searcher.Get())
                     {
-                        if (infocCPU != null && infocCPU.Count > 0)
+                        if (programs != null && programs.Count > 0)
                         {
-                            foreach (ManagementObject info in infocCPU)
+                            foreach (ManagementObject info in programs)
                             {
                                 using (info)
                                 {
