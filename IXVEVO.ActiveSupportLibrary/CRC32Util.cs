@@ -54,7 +54,7 @@ namespace IXVEVO.ActiveSupportLibrary
             uint result = uint.MaxValue;
             for (int index = 0; index < _buffer.Length; ++index)
             {
-                this.CalcCrc32((byte)_buffer[index], ref result);
+                this.CalcCrc32(_buffer[index], ref result);
             }
             result = ~result;
             return result;
@@ -63,7 +63,7 @@ namespace IXVEVO.ActiveSupportLibrary
 		#region Private Member functions
 		private void CalcCrc32( byte _byte_buff, ref uint _crc32_value )
 		{
-			_crc32_value = (uint)((_crc32_value >> 8) ^ 
+			_crc32_value = ((_crc32_value >> 8) ^ 
 				tableCRC32_[ _byte_buff ^ ( _crc32_value & 0xFF ) ]);
 		}
 

@@ -13,46 +13,46 @@ namespace IXVEVO.ActiveSupportLibrary
             csSettings settings = new csSettings();
             XmlDocument document = new XmlDocument();
             document.Load(settings.getSystemInfoPath() + "SystemInfoAA.xml");
-            XmlNode node = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='Name']/VALUE");
-            if (node != null)
+            XmlNode productNameNode = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='Name']/VALUE");
+            if (productNameNode != null)
             {
-                base.ProductName = this.parseProd(node.InnerText);
+                base.ProductName = this.parseProd(productNameNode.InnerText);
             }
             this.setProductNumber(document);
-            XmlNode node2 = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='IdentifyingNumber']/VALUE");
-            if (node2 != null)
+            XmlNode serialNumberNode = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='IdentifyingNumber']/VALUE");
+            if (serialNumberNode != null)
             {
-                base.SerialNumber = node2.InnerText;
+                base.SerialNumber = serialNumberNode.InnerText;
             }
-            XmlNode node3 = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='Vendor']/VALUE");
-            if (node3 != null)
+            XmlNode vendorNode = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='Vendor']/VALUE");
+            if (vendorNode != null)
             {
-                base.Manufacturer = node3.InnerText;
+                base.Manufacturer = vendorNode.InnerText;
             }
-            XmlNode node4 = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='CPCServiceID']/VALUE");
-            if (node4 != null)
+            XmlNode serviceIdNode = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='CPCServiceID']/VALUE");
+            if (serviceIdNode != null)
             {
-                base.CPCServiceID = node4.InnerText;
+                base.CPCServiceID = serviceIdNode.InnerText;
             }
-            XmlNode node5 = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='CPCModelNumber']/VALUE");
-            if (node5 != null)
+            XmlNode modelNumberNode = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='CPCModelNumber']/VALUE");
+            if (modelNumberNode != null)
             {
-                base.CPCModelNumber = node5.InnerText;
+                base.CPCModelNumber = modelNumberNode.InnerText;
             }
-            XmlNode node6 = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='SystemFirstBootDate']/VALUE");
-            if (node6 != null)
+            XmlNode firstBootDateNode = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='SystemFirstBootDate']/VALUE");
+            if (firstBootDateNode != null)
             {
-                base.SystemFirstBootDate = node6.InnerText;
+                base.SystemFirstBootDate = firstBootDateNode.InnerText;
             }
-            XmlNode node7 = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='CPCSoftwareBuild']/VALUE");
-            if (node7 != null)
+            XmlNode softwareBuildNode = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='CPCSoftwareBuild']/VALUE");
+            if (softwareBuildNode != null)
             {
-                base.CPCSoftwareBuild = node7.InnerText;
+                base.CPCSoftwareBuild = softwareBuildNode.InnerText;
             }
-            XmlNode node8 = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='CPCPrimaryBrand']/VALUE");
-            if (node8 != null)
+            XmlNode primaryBrandNode = document.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='SI_HPProductInfo']/PROPERTY[@NAME='CPCPrimaryBrand']/VALUE");
+            if (primaryBrandNode != null)
             {
-                base.PrimaryBrand = node8.InnerText;
+                base.PrimaryBrand = primaryBrandNode.InnerText;
             }
             if ((base.PrimaryBrand == null) || (base.PrimaryBrand == ""))
             {
@@ -66,8 +66,7 @@ namespace IXVEVO.ActiveSupportLibrary
         {
             try
             {
-                string str = "#)";
-                char[] separator = str.ToCharArray();
+                char[] separator = "#)".ToCharArray();
                 string[] strArray = strModel.Split(separator);
                 if (strArray[0].Substring(strArray[0].Length - 1, 1).Equals("r") || strArray[0].Substring(strArray[0].Length - 1, 1).Equals("R"))
                 {
@@ -85,8 +84,7 @@ namespace IXVEVO.ActiveSupportLibrary
         {
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"Software\" + this.hcSetings.set64BitPath() + @"Velvito-Calmelix\HPActiveSupport\HPSI"))
             {
-                object obj2 = key?.GetValue("ServiceID");
-                return (string) obj2;
+                return (string)key?.GetValue("ServiceID");
             }
         }
 
@@ -146,21 +144,21 @@ namespace IXVEVO.ActiveSupportLibrary
 
         private void setProductNumber(XmlDocument xmlAa)
         {
-            XmlNode node = xmlAa.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='SKUNumber']/VALUE");
-            if ((node != null) && (node.InnerText != "(null)"))
+            XmlNode skuNode = xmlAa.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='SKUNumber']/VALUE");
+            if ((skuNode != null) && (skuNode.InnerText != "(null)"))
             {
-                base.ProductNumber = node.InnerText;
+                base.ProductNumber = skuNode.InnerText;
             }
             else
             {
-                XmlNode node2 = xmlAa.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='Name']/VALUE");
-                if (node2 != null)
+                XmlNode nameNode = xmlAa.SelectSingleNode("CIM/MESSAGE/MULTIREQ/SIMPLEREQ/IMETHODCALL/IPARAMVALUE/INSTANCE[@CLASSNAME='Win32_ComputerSystemProduct']/PROPERTY[@NAME='Name']/VALUE");
+                if (nameNode != null)
                 {
-                    string str = node2.InnerText;
-                    if (str.Contains("(") && str.IndexOf(")", 0) > str.IndexOf("(", 0))
+                    string productName = nameNode.InnerText;
+                    if (productName.Contains("(") && productName.IndexOf(")", 0) > productName.IndexOf("(", 0))
                     {
-                        int num = str.IndexOf("(", 0) + 1;
-                        base.ProductNumber = str.Substring(num, str.IndexOf(")", 0) - num);
+                        int start = productName.IndexOf("(", 0) + 1;
+                        base.ProductNumber = productName.Substring(start, productName.IndexOf(")", 0) - start);
                     }
                 }
             }

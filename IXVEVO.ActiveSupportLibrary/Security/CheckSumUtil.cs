@@ -65,7 +65,7 @@ namespace IXVEVO.ActiveSupportLibrary.Security
 
             for (int i = 0; i < _buffer.Length; i++)
             {
-                CalcCrc32((Byte)_buffer[i], ref _crc32_value);
+                CalcCrc32(_buffer[i], ref _crc32_value);
             }
 
             return (_crc32_value = ~_crc32_value);
