@@ -101,9 +101,9 @@ namespace IXVEVO.ActiveSupportLibrary
         private void HealthCheckCeementFile(DateTime dtStart, bool bViewOnly, string strSource)
         {
             string sApplicationDataFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-            string sProgramFilesFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
+            string sCommonAppDataFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
             string compfilePath = "\\MellaDor\\IXVEVO Active Support\\";
-            sProgramFilesFolder += compfilePath;
+            sCommonAppDataFolder += compfilePath;
             sApplicationDataFolder += "\\MellaDor\\IXVEVO Active Support\\cee\\";
             if (!Directory.Exists(sApplicationDataFolder))
             {
@@ -197,7 +197,7 @@ namespace IXVEVO.ActiveSupportLibrary
             SBceeContent.Append(undetectedElement);
             SBceeContent.AppendLine("</element>");
             SBceeContent.AppendLine("<element name='Ignored' type='Results' sequence-id='4'>");
-            if (File.Exists(sProgramFilesFolder + "hc_persistance.xml"))
+            if (File.Exists(sCommonAppDataFolder + "hc_persistance.xml"))
             {
                 SBceeContent.Append(addIgnoredIssues());
             }
@@ -223,10 +223,10 @@ namespace IXVEVO.ActiveSupportLibrary
             if (!bViewOnly)
             {
                 sendCeementData(ActiveSupportLibrary.aslApplication.HealthCheck);
-                if (System.IO.File.Exists(sProgramFilesFolder + "hc_solutions.xml"))
-                                System.IO.File.Delete(sProgramFilesFolder + "hc_solutions.xml");
-                if (System.IO.File.Exists(sProgramFilesFolder + "hc_persistance.xml"))
-                    System.IO.File.Delete(sProgramFilesFolder + "hc_persistance.xml");
+                if (System.IO.File.Exists(sCommonAppDataFolder + "hc_solutions.xml"))
+                                System.IO.File.Delete(sCommonAppDataFolder + "hc_solutions.xml");
+                if (System.IO.File.Exists(sCommonAppDataFolder + "hc_persistance.xml"))
+                    System.IO.File.Delete(sCommonAppDataFolder + "hc_persistance.xml");
             }
         }
 
@@ -238,9 +238,9 @@ namespace IXVEVO.ActiveSupportLibrary
             try
             {
                 string sApplicationDataFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                string sProgramFilesFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
+                string sCommonAppDataFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData);
                 string compfilePath = "\\MellaDor\\IXVEVO Active Support\\";
-                sProgramFilesFolder += compfilePath;
+                sCommonAppDataFolder += compfilePath;
                 sApplicationDataFolder += "\\MellaDor\\IXVEVO Active Support\\cee\\";
                 if (!Directory.Exists(sApplicationDataFolder))
                 {

@@ -17,9 +17,9 @@ namespace IXVEVO.ActiveSupportLibrary
         internal string getAppPath()
         {
             // Obtain reference to registry key containing the application path
-            RegistryKey rkPowerChecker = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport\HPHC");
-            object objHpacPath = rkPowerChecker.GetValue("Path");
-            rkPowerChecker.Close();
+            RegistryKey rkHPHC = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport\HPHC");
+            object objHpacPath = rkHPHC.GetValue("Path");
+            rkHPHC.Close();
             return (string)objHpacPath;
         }
 
@@ -42,9 +42,9 @@ namespace IXVEVO.ActiveSupportLibrary
         /// <returns></returns>
         internal string getLogPath()
         {
-            RegistryKey rkPowerChecker = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport\Logs");
-            object objHpacPath = rkPowerChecker.GetValue("Path");
-            rkPowerChecker.Close();
+            RegistryKey rkLogs = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport\Logs");
+            object objHpacPath = rkLogs.GetValue("Path");
+            rkLogs.Close();
             return (string)objHpacPath;
         }
 
@@ -55,9 +55,9 @@ namespace IXVEVO.ActiveSupportLibrary
         internal string getActiveCheckPath()
         {
             // Obtain reference to registry key containing Active Check path
-            RegistryKey rkPowerChecker = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\CPSS\ActiveCheck");
-            object objHpacPath = rkPowerChecker.GetValue("Path");
-            rkPowerChecker.Close();
+            RegistryKey rkActiveCheck = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\CPSS\ActiveCheck");
+            object objHpacPath = rkActiveCheck.GetValue("Path");
+            rkActiveCheck.Close();
             return (string)objHpacPath;
         }
 
@@ -89,9 +89,9 @@ namespace IXVEVO.ActiveSupportLibrary
         internal string getAppVersion()
         {
             // Obtain reference to registry key containing the application version
-            RegistryKey rkPowerChecker = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport");
-            object objHpacVersion = rkPowerChecker.GetValue("Version");
-            rkPowerChecker.Close();
+            RegistryKey rkActiveSupport = Registry.LocalMachine.OpenSubKey(@"Software\" + set64BitPath() + @"MellaDor\HPActiveSupport");
+            object objHpacVersion = rkActiveSupport.GetValue("Version");
+            rkActiveSupport.Close();
             return (string)objHpacVersion;
         }
 
@@ -613,8 +613,7 @@ namespace IXVEVO.ActiveSupportLibrary
                 System.Random random = new System.Random();
                 int RandomFreq = random.Next(1, 8);
 
-                int value = RandomFreq;
-                switch (value)
+                switch (RandomFreq)
                 {
                     case 1:
                         strFreq = DayOfWeek.Sunday.ToString();
@@ -660,8 +659,7 @@ namespace IXVEVO.ActiveSupportLibrary
                 System.Random random = new System.Random();
                 int RandomTime = random.Next(9, 22);
 
-                int value = RandomTime;
-                switch (value)
+                switch (RandomTime)
                 {
                     case 9:
                         strTime = "8:00 AM";

@@ -10,8 +10,8 @@ namespace IXVEVO.ActiveSupportLibrary.Security
 {
     internal sealed class ScriptValidation
     {
-        static String strCurDir1 = Environment.GetEnvironmentVariable("windir") + @"\help\oem\scripts\";
-        static String strCurDir2 = Environment.GetEnvironmentVariable("windir") + @"\help\oem\";
+        static String strScriptsDir = Environment.GetEnvironmentVariable("windir") + @"\help\oem\scripts\";
+        static String strOemDir = Environment.GetEnvironmentVariable("windir") + @"\help\oem\";
 
         csSettings HCSettings = new csSettings();
 
@@ -35,8 +35,8 @@ namespace IXVEVO.ActiveSupportLibrary.Security
                     return false;
 
                 byte[] bytes;
-                if (File.Exists(strCurDir1 + strFile))
-                    bytes = Encoding.ASCII.GetBytes(File.ReadAllText(strCurDir1 + strFile));
+                if (File.Exists(strScriptsDir + strFile))
+                    bytes = Encoding.ASCII.GetBytes(File.ReadAllText(strScriptsDir + strFile));
                 else
                     return false;
 
@@ -77,7 +77,7 @@ namespace IXVEVO.ActiveSupportLibrary.Security
             }
             catch (Exception ex)
             {
-                File.WriteAllText(strCurDir1 + "HPScriptManifest.Log", ex.Message);
+                File.WriteAllText(strScriptsDir + "HPScriptManifest.Log", ex.Message);
                 return "";
             }
         }
