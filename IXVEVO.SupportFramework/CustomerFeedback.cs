@@ -59,13 +59,13 @@ namespace IXVEVO.SupportFramework
 
 				if (!string.IsNullOrEmpty(showCustomerFeedbackPercentage))
 				{
-					int ranNum = 0;
-					if (!Int32.TryParse(showCustomerFeedbackPercentage, out ranNum))
+					int feedbackPercentage = 0;
+					if (!Int32.TryParse(showCustomerFeedbackPercentage, out feedbackPercentage))
 					{
-						ranNum = 0;
+						feedbackPercentage = 0;
 					}
 
-					if (new System.Random().Next(1, 101) <= ranNum)
+					if (new System.Random().Next(1, 101) <= feedbackPercentage)
 					{
 						return true;
 					}

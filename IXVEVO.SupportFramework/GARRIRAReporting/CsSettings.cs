@@ -664,8 +664,8 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         /// </summary>
         private static void clearOptinDate()
         {
-            DateTime date1 = new DateTime(1, 1, 1, new CultureInfo("en-US").Calendar);
-            ServiceInterface.Instance.SetOptinDate(date1.ToString(new CultureInfo("en-US")));
+            DateTime emptyDate = new DateTime(1, 1, 1, new CultureInfo("en-US").Calendar);
+            ServiceInterface.Instance.SetOptinDate(emptyDate.ToString(new CultureInfo("en-US")));
         }
 
         /// <summary>
@@ -801,10 +801,10 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
         internal int getESAccessLevel()
         {
             string ESAccessLevel;
-            string path1 = @"Software\" + SharedCommon.Set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Warranty";
+            string warrantyKeyPath = @"Software\" + SharedCommon.Set64BitPath() + "MellaDor\\HPActiveSupport\\GARRIRA\\Warranty";
             try
             {
-                using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(path1))
+                using (RegistryKey regKey = Registry.LocalMachine.OpenSubKey(warrantyKeyPath))
                 {
                     ESAccessLevel = (string)regKey.GetValue("WSD_Check", "0");
                     if (((string)regKey.GetValue("HPEWS_Status", "0")) == "1")

@@ -1390,15 +1390,15 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting
             start.SetAttribute("name", "start");
             start.SetAttribute("value", currTime.ToString("M/d/yyyy h:mm:ss UTC"));
             sesNode.AppendChild(start);
-            String s3 = "";
+            String serverStatusList = "";
             if (serverStatus.Count == 0)
             {
-                s3 += "0,";
+                serverStatusList += "0,";
             }
 
             for (int i = 0; i < serverStatus.Count; i++)
             {
-                s3 = s3 + serverStatus[i] + ",";
+                serverStatusList = serverStatusList + serverStatus[i] + ",";
             }
             XmlElement tstat = xDoc.CreateElement("attribute");
             tstat.SetAttribute("name", "a3");

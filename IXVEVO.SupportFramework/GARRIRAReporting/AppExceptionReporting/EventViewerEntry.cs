@@ -278,15 +278,15 @@ namespace IXVEVO.SupportFramework.GARRIRAReporting.AppExceptionReporting
             {
                 if (!string.IsNullOrEmpty(p.ToString()))
                 {
-                    string[] p1 = p.ToString().Split('.');
+                    string[] versionParts = p.ToString().Split('.');
                     string version = string.Empty;
-                    for (int i = 0; i < p1.Length; i++)
+                    for (int i = 0; i < versionParts.Length; i++)
                     {
-                        if (int.Parse(p1[i]) >= 10)
-                            version += p1[i];
+                        if (int.Parse(versionParts[i]) >= 10)
+                            version += versionParts[i];
                         else
-                            version = version + "0" + p1[i];
-                        if ((i + 1) != p1.Length)
+                            version = version + "0" + versionParts[i];
+                        if ((i + 1) != versionParts.Length)
                             version += ".";
                     }
                     return version;
